@@ -1,0 +1,14 @@
+using UnityEngine;
+
+public class ItemColour
+{
+    public ItemColour()
+    {
+    }
+
+    public Color32 itemColour
+    {
+        get;
+        set;
+    }
+}
