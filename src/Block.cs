@@ -40,7 +40,7 @@ public class Block
         set;
     }
 
-    public double Height
+    public float Height
     {
         get;
         set;

@@ -37,4 +37,12 @@ public static class Constants
 
     public static float cstTotalLands = 100.0f;
     public static float cstTotalWorlds = 5.0f;
+
+    //Video ad results, as UIButtons_LevelSelect.HandleVideoAdResult stores them
+    public enum AdResult
+    {
+        Finished = 1,
+        Skipped = 2,
+        Failed = -2
+    }
 }

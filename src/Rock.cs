@@ -16,7 +16,7 @@ public class Rock {
 	public Text DrainingLabel { get; set; }
 	public Vector3 Position { get; set; }
 	public Transform BlockTransform { get; set; }
-	public double Height { get; set; }
+	public float Height { get; set; }
 	public bool Selected { get; set; }
 	public float EnergyLevel { get; set; }
 	public float DrainLevel { get; set; }

@@ -165,7 +165,7 @@ public class Setup : MonoBehaviour {
 					MapCamera,
 					flyoverCamera;
 	
-	public double RockHeight = 1;
+	public float RockHeight = 1;
 
 	public float HeightThreshold, 
 
@@ -3081,6 +3081,7 @@ public class Setup : MonoBehaviour {
 					Utilities.ShowInfo(uiInfoText, "Tap to continue", true);
 				}
 
+				TimeGameCompleted += Time.deltaTime;
 				if (TimeGameCompleted >= 5f && !LoadingScene) {
 					if (!VideoAdShown) {
 						ApplicationModel.StartingEnergyReward = 0;

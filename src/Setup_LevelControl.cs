@@ -451,15 +451,15 @@ public class Setup_LevelControl : MonoBehaviour
         {
             if (colBlocks[i].IsStretching == true)
             {
-                colBlocks[i].StretchMe();
+                colBlocks[i].StretchMe(false, true);
             }
             if (colBlocks[i].IsFading == true)
             {
-                colBlocks[i].FadeLabel();
+                colBlocks[i].FadeLabel(false);
             }
             if (colBlocks[i].imgIsFading == true)
             {
-                colBlocks[i].FadeImage();
+                colBlocks[i].FadeImage(false);
             }
         }
 
@@ -583,7 +583,7 @@ public class Setup_LevelControl : MonoBehaviour
         //Start stretching all blocks at once.
         for (int i = 0; i < colBlocks.Count; i++)
         {
-            colBlocks[i].StretchMe(true);
+            colBlocks[i].StretchMe(true, true);
             colBlocks[i].StartFadeLabel(1f, 1f);
             colBlocks[i].StartFadeImage(1f, 1f);
         }
@@ -634,7 +634,7 @@ public class Setup_LevelControl : MonoBehaviour
         //If there's a land selected, start pulsing the block text.
         Block _SelectedLand = colBlocks.Where(a => a.Selected == true).FirstOrDefault();
         SelectedBlock = colBlocks.IndexOf(_SelectedLand);
-        colBlocks[colBlocks.IndexOf(_SelectedLand)].HighlightFlash();
+        colBlocks[colBlocks.IndexOf(_SelectedLand)].HighlightFlash(false);
 
         //Setup for processing player input.
         bool LeftMouseButtonClicked = false;
@@ -799,7 +799,7 @@ public class Setup_LevelControl : MonoBehaviour
                     //process Ad reward.
                     ApplicationModel.LandCollection[BlockToUnlock].Locked = false;
                     //Save the data so the land remains unlocked each time the game loads.
-                    ApplicationModel.SaveLandDataFile(ApplicationModel.ConstructLandsDatafile());
+                    ApplicationModel.SaveLandDataFile(ApplicationModel.ConstructLandsDatafile(false));
 
                     //Change padlock to unlock graphic above locked land.
                     Destroy(colBlocks[BlockToUnlock].ImageExtraTransform.gameObject);

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using doggy;
 using UnityEngine.UI;
 using GooglePlayGames;
 using GooglePlayGames.BasicApi;
@@ -66,7 +65,7 @@ public class Setup_Title : MonoBehaviour {
 	public Transform rock;
 
 	System.Random rnd = new System.Random();
-	public int LevelNumber;
+	public int LevelNumber { get { return ApplicationModel.LandSelected; } set { ApplicationModel.LandSelected = value; } }
 	List<Block> colBlocks = new List<Block>();
 	List<Tree> colTrees = new List<Tree>();
 	List<Rock> colRocks = new List<Rock>();
@@ -429,19 +428,19 @@ public class Setup_Title : MonoBehaviour {
 			if(objType == 1)
 			{
 				newTransform.name = "tree_x" + newPosition.x + "y" + newPosition.y + "z" + newPosition.z;
-				colTrees.Add(new Tree(){Position = newPosition, BlockTransform = newTransform, Selected=false});
+				colTrees.Add(new Tree(Constants.cstTreeEnergyWorth){Position = newPosition, BlockTransform = newTransform, Selected=false});
 				colTrees[colTrees.Count - 1].ResetObjectToHidden();
 			}
 			else if(objType == 2)
 			{
 				newTransform.name = "rock_x" + newPosition.x + "y" + newPosition.y + "z" + newPosition.z;
-				colRocks.Add(new Rock(){Position = newPosition, BlockTransform = newTransform, Selected=false});
+				colRocks.Add(new Rock(Constants.cstRockEnergyWorth){Position = newPosition, BlockTransform = newTransform, Selected=false});
 				colRocks[colRocks.Count - 1].ResetObjectToHidden();
 			}
 			else if(objType == 3)
 			{
 				newTransform.name = "robot_x" + newPosition.x + "y" + newPosition.y + "z" + newPosition.z;
-				colRobots.Add(new Robot(){BlockTransform = newTransform, Selected=false});
+				colRobots.Add(new Robot(Constants.cstRobotEnergyWorth){BlockTransform = newTransform, Selected=false});
 				colRobots[colRobots.Count - 1].ResetObjectToHidden();
 			}
 			else if(objType == 4)
