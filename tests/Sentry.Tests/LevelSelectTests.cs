@@ -1,0 +1,90 @@
+using System.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Sentry.Tests
+{
+    public class LevelSelectTests
+    {
+        static Driver LevelSelect(Driver d)
+        {
+            d.Title().Run("tap");
+            d.WaitFor(Constants.cstScene_LevelSelect);
+            d.Run("frames 2");
+            return d;
+        }
+
+        [Fact]
+        public void BlocksComeFromTheLandsFileAndATapSelectsALand()
+        {
+            Driver d = LevelSelect(new Driver());
+            string lands = d.Saved("lc.dat");
+            Assert.StartsWith("1|0?0!1:0~2|1?0!1:0~", lands);
+            Assert.Equal(100, lands.Count(c => c == '~'));
+            Assert.Equal(100, GameObject.SceneObjects.Count(g => g.name.StartsWith("_block_land")));
+            Assert.Equal("Tap to skip", d.Text("uiInfoText"));
+
+            d.Run("tap", "frames 30");
+            Assert.False(d.Find<Text>("uiInfoText").enabled);
+            Assert.Equal("Land: Meadow", d.Text("uiLandTitle"));
+            Assert.Equal("World: Greenvale", d.Text("uiScreenTitle"));
+            Assert.True(d.Control<Setup_LevelControl>().btnPlay.enabled);
+
+            // Land 2 is locked: Play is disabled
+            d.Run("tap x1.05y0z0", "frames 2");
+            Assert.Equal(2, ApplicationModel.LandSelected);
+            Assert.Equal("Land: Brook", d.Text("uiLandTitle"));
+            Assert.False(d.Control<Setup_LevelControl>().btnPlay.enabled);
+
+            d.Run("tap x0y0z0", "frames 2", "press Play");
+            d.WaitFor(Constants.cstScene_Play);
+            Assert.Equal(1, ApplicationModel.LandSelected);
+        }
+
+        [Fact]
+        public void PlayedLandShowsItsBestEnergyAndBackReturnsToTheTitle()
+        {
+            Driver d = new Driver();
+            d.Save("lc.dat", "1|0?1!0:9~" + string.Concat(Enumerable.Range(2, 99).Select(i => i + "|" + (i == 5 ? 0 : 1) + "?0!1:0~")));
+            LevelSelect(d).Run("tap", "frames 2");
+            // The highest unlocked land is selected
+            Assert.Equal(5, ApplicationModel.LandSelected);
+            d.Run("tap x0y0z0", "frames 2");
+            Assert.Equal("Land: Meadow" + System.Environment.NewLine + "Best energy:9", d.Text("uiLandTitle"));
+
+            d.Run("key Escape");
+            d.WaitFor(Constants.cstScene_Title);
+        }
+
+        [Fact]
+        public void WatchingAnAdToTheEndUnlocksTheLand()
+        {
+            Driver d = LevelSelect(new Driver());
+            d.Run("tap", "frames 2", "tap x1.05y0z0", "frames 2");
+
+            d.Run("ad skipped", "press ShowVideoAd", "frames 2");
+            Assert.True(ApplicationModel.LandCollection[1].Locked);
+            d.Run("ad failed", "press ShowVideoAd", "frames 2");
+            Assert.True(ApplicationModel.LandCollection[1].Locked);
+
+            d.Run("ad finished", "press ShowVideoAd", "frames 2");
+            Assert.False(ApplicationModel.LandCollection[1].Locked);
+            Assert.Contains("~2|0?0!1:0~", d.Saved("lc.dat"));
+            Assert.True(d.Control<Setup_LevelControl>().btnPlay.enabled);
+            Assert.Equal(new[] { "VideoAdStarted", "VideoAdResult" }, UnityEngine.Cloud.Analytics.UnityAnalytics.Events.TakeLast(2).Select(e => e.Key));
+        }
+
+        [Fact]
+        public void ZoomButtonsChangeTheCameraView()
+        {
+            Driver d = LevelSelect(new Driver());
+            d.Run("tap", "frames 2");
+            Camera cam = d.Control<Setup_LevelControl>().levelSelectCamera;
+            d.Run("press ZoomIn", "press ZoomIn");
+            Assert.Equal(37f, cam.fieldOfView);
+            d.Run("press ZoomOut", "press ZoomOut");
+            Assert.Equal(40f, cam.fieldOfView);
+        }
+    }
+}
