@@ -3019,7 +3019,7 @@ public class Setup : MonoBehaviour {
 			
 			// Turn all meanies back into trees
 			if(RemoveAllMeanies) {
-				for (int i = 0; i < colMeanies.Count; i++) {
+				for (int i = colMeanies.Count - 1; i >= 0; i--) {
 					CreateTreeFromMeanie(colMeanies[i]);
 				}
 				
