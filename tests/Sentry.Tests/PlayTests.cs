@@ -51,8 +51,12 @@ namespace Sentry.Tests
         {
             Driver d = new Driver();
             Setup st = d.Play();
-            // An empty block in sight: the ray through its point on the screen reaches it
-            Block near = st.colBlocks.First(b => d.Control<UIButtons>().BlockIsEmpty(st, b.Position) && InSight(st.playerCamera, b.BlockTransform));
+            // An empty block in sight (the ray through its point on the screen reaches it), looking around for one
+            Block near;
+            while ((near = st.colBlocks.FirstOrDefault(b => d.Control<UIButtons>().BlockIsEmpty(st, b.Position) && InSight(st.playerCamera, b.BlockTransform))) == null)
+            {
+                d.Run("drag 9 0");
+            }
 
             // Without the cross hairs a tap looks around and selects nothing
             d.Run("tap " + near.BlockTransform.name, "frames 1");
