@@ -204,5 +204,75 @@ namespace Sentry.Tests
             Assert.Equal(80f, st.slEnergy.value);
             Assert.Equal(new[] { "3", "4", "6" }, new[] { d.Text("uiRobotCount"), d.Text("uiRockCount"), d.Text("uiTreeCount") });
         }
+
+        [Fact]
+        public void PauseMenuAndItsSubMenus()
+        {
+            Driver d = new Driver();
+            Setup st = d.Play();
+            d.Run("press TogglePause", "frames 1");
+            Assert.True(st.Paused);
+            Assert.Equal("Menu_SlideIn", st.animPauseMenu.CurrentState);
+            Assert.Equal("Paused", d.Text("uiInfoText"));
+
+            d.Run("press ShowMenu 1", "frames 1", "press Settings_ToggleAudio", "frames 1");
+            Assert.Equal("Menu_SlideIn", st.animSettingsMenu.CurrentState);
+            Assert.Equal("Menu_SlideOut", st.animPauseMenu.CurrentState);
+            d.Run("key Escape");
+            Assert.Equal("Menu_SlideOut", st.animSettingsMenu.CurrentState);
+            Assert.Equal("Menu_SlideIn", st.animPauseMenu.CurrentState);
+            Assert.Equal("0|1|1|0|0", d.Saved("st.dat"));
+
+            d.Run("press ShowMenu 2", "frames 1");
+            Assert.Equal("Sign In", st.txtSignIn.text);
+            d.Run("key Escape", "press ShowMenu 3", "press ShowMenu 50", "frames 1");
+            Assert.Equal("Menu_SlideIn", st.animEnemiesMenu.CurrentState);
+            d.Run("key Escape", "frames 1");
+            Assert.Equal("Menu_SlideIn", st.animPauseMenu.CurrentState);
+
+            // The quit prompt stops time; cancel goes back to the pause menu
+            d.Run("press ShowMenu -1");
+            Assert.Equal(0f, Time.timeScale);
+            d.Run("press CancelQuit");
+            Assert.Equal(1f, Time.timeScale);
+            Assert.Equal("Menu_SlideIn", st.animPauseMenu.CurrentState);
+
+            d.Run("press TogglePause", "frames 1");
+            Assert.False(st.Paused);
+            Assert.Equal("Menu_SlideOut", st.animPauseMenu.CurrentState);
+
+            d.Run("press TogglePause", "frames 1", "press ShowMenu -1", "press QuitGame");
+            d.WaitFor(Constants.cstScene_LevelSelect);
+        }
+
+        [Fact]
+        public void MapViewCrossHairsZoomAndLookingAround()
+        {
+            Driver d = new Driver();
+            Setup st = d.Play();
+            d.Run("press ToggleMapView", "frames 1");
+            Assert.True(st.MapCamera.enabled);
+            Assert.False(st.playerCamera.enabled);
+            Assert.Equal("Map - Meadow", d.Text("uiInfoText"));
+            d.Run("press ToggleMapView", "frames 1");
+            Assert.False(st.MapCamera.enabled);
+            Assert.True(st.playerCamera.enabled);
+
+            Transform robot = st.GetPlayerRobot().BlockTransform;
+            float y = robot.eulerAngles.y;
+            d.Run("drag 1 0");
+            Assert.Equal(Mathf.Repeat(y - 10, 360), robot.eulerAngles.y, 0.01);
+
+            CanvasRenderer crossHairs = GameObject.Find("imgShowCrosshairs").GetComponent<CanvasRenderer>();
+            Assert.Equal(0f, crossHairs.GetAlpha());
+            d.Run("press ToggleCrossHairs", "frames 1");
+            Assert.Equal(0.2f, crossHairs.GetAlpha());
+            // No looking around while the cross hairs are on
+            d.Run("drag 1 0");
+            Assert.Equal(Mathf.Repeat(y - 10, 360), robot.eulerAngles.y, 0.01);
+
+            d.Run("press ZoomIn");
+            Assert.Equal(57f, st.playerCamera.fieldOfView);
+        }
     }
 }
