@@ -98,7 +98,15 @@ namespace Sentry.Tests
             ApplicationModel.LandSelected = land;
             ApplicationModel.WorldSelected = Assets.Scripts.Utilities.GetWorldNumber(land);
             Game.Load(Constants.cstScene_Play);
-            Run("frames 2", "tap", "frames 2");
+            Run("frames 2");
+            // On the flat placeholder land every block is both highest and lowest: the player may start on the
+            // Guardian's block, a land conquered at the first hyperspace. Load it again then.
+            while (Control<Setup>().PlayerStartingBlock == Control<Setup>().GuardianStartingBlock)
+            {
+                Game.Load(Constants.cstScene_Play);
+                Run("frames 2");
+            }
+            Run("tap", "frames 2");
             Setup st = Control<Setup>();
             Assert.False(st.StartLevelFlyover);
             return st;
