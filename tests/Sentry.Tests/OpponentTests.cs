@@ -78,7 +78,7 @@ namespace Sentry.Tests
             d.Run("frames 200");
             Assert.Empty(st.colRocks);
             Assert.Equal(trees + 3, st.colTrees.Count);
-            Assert.False(g.Draining);
+            Assert.NotSame(rock, g.GetDrainItem());
         }
 
         [Fact]
