@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using GooglePlayGames;
@@ -120,12 +121,17 @@ namespace Sentry.Tests
             st.ItemSelected = item;
         }
 
-        // A block with nothing on it: no item, no guardian, not the player's
-        public static Block EmptyBlock(Setup st, int skip = 0)
+        // The blocks with nothing on them: no item, no guardian, not the player's
+        public static IEnumerable<Block> EmptyBlocks(Setup st)
         {
             UIButtons buttons = st.GetComponent<UIButtons>();
             return st.colBlocks.Where(b => buttons.BlockIsEmpty(st, b.Position) && b != st.GuardianStartingBlock
-                                           && st.colGuardians.All(g => st.GetGuardianBlock(g.BlockTransform.position) != b)).Skip(skip).First();
+                                           && st.colGuardians.All(g => st.GetGuardianBlock(g.BlockTransform.position) != b));
+        }
+
+        public static Block EmptyBlock(Setup st, int skip = 0)
+        {
+            return EmptyBlocks(st).Skip(skip).First();
         }
     }
 }

@@ -19,10 +19,8 @@ namespace Sentry.Tests
         {
             g = g ?? st.colGuardians[0];
             Vector3 at = g.BlockTransform.position, player = st.GetPlayerRobot().BlockTransform.position - at;
-            UIButtons buttons = st.GetComponent<UIButtons>();
-            Driver.Select(st, st.colBlocks.First(b => buttons.BlockIsEmpty(st, b.Position) && b != st.GuardianStartingBlock
-                && st.colGuardians.All(o => st.GetGuardianBlock(o.BlockTransform.position) != b)
-                && Vector3.Angle(new Vector3(player.x, 0, player.z), new Vector3(b.Position.x - at.x, 0, b.Position.z - at.z)) > 30));
+            Driver.Select(st, Driver.EmptyBlocks(st).First(b =>
+                Vector3.Angle(new Vector3(player.x, 0, player.z), new Vector3(b.Position.x - at.x, 0, b.Position.z - at.z)) > 30));
             d.Run("press CreateRobot robot", "frames 1");
             return st.colRobots.Last();
         }
