@@ -6,6 +6,7 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using GooglePlayGames;
 using UnityEngine;
 using UnityEngine.Advertisements;
 using UnityEngine.EventSystems;
@@ -33,7 +34,8 @@ namespace SentryHost
 
     // The game as Unity would run it, for Program and for the tests:
     //   new Game(saveFolder, output)  sets Application.dataPath = saveFolder/Data (created) and resets the engine's
-    //                                 statics (time, input, quit, URLs, ad result, network); no scene yet
+    //                                 statics (time, input, quit, URLs, Play Games screens, ad result, network);
+    //                                 no scene yet
     //   Load(scene)                   clears the scene, builds SCENE (Scenes.Names), prints "scene: NAME"
     //   Frame() / Frames(n)           runs one / n frames of 0.02 s (Frames stops when the game quits)
     //   Run(commandLine)              runs one command (below); RunAll(reader) runs every line until the end or quit
@@ -69,6 +71,7 @@ namespace SentryHost
             Application.LevelToLoad = null;
             Application.QuitRequested = false;
             Application.OpenedURLs.Clear();
+            PlayGamesPlatform.Instance.ShownUI.Clear();
             Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
             Advertisement.NextResult = ShowResult.Finished;
             EventSystem.current.UIUnderPointer.Clear();
@@ -98,7 +101,7 @@ namespace SentryHost
             for (int i = 0; i < n && !Quit; i++) Frame();
         }
 
-        // One frame in the engine's order (notes/CONTRACT.md "Frame")
+        // One frame in the engine's order
         public void Frame()
         {
             Time.deltaTime = FrameTime * Time.timeScale;
@@ -334,7 +337,7 @@ namespace SentryHost
         }
 
         // What the screen shows: the scene, the enabled texts (object: text), the menus' animator states, in the
-        // play scene the player's energy and the selection, and the URLs opened
+        // play scene the player's energy and the selection, the URLs opened and the Play Games screens shown
         public string Show()
         {
             StringWriter s = new StringWriter();
@@ -362,6 +365,7 @@ namespace SentryHost
                 s.WriteLine("selected: " + (item == null ? "none" : item.GetType().Name + (t != null ? " " + t.name : "")));
             }
             foreach (string url in Application.OpenedURLs) s.WriteLine("url: " + url);
+            foreach (string screen in PlayGamesPlatform.Instance.ShownUI) s.WriteLine("play games: " + screen);
             return s.ToString();
         }
 
