@@ -292,9 +292,17 @@ namespace SentryHost
         }
 
         // A UI button's wiring: calls METHOD of the first Control script that has it, with ARG (an int, a float,
-        // a Control script's public field of that name, a prefab of the scene, or a string); no frame is run
+        // a Control script's public field of that name, a prefab of the scene, or a string); no frame is run.
+        // A disabled button calls nothing, as in Unity.
         void Press(string method, string arg)
         {
+            string name;
+            GameObject button = Scenes.Buttons.TryGetValue(method, out name) ? GameObject.Find(name) : null;
+            if (button != null && !button.GetComponent<UnityEngine.UI.Button>().enabled)
+            {
+                output.WriteLine("press " + method + ": " + name + " is disabled");
+                return;
+            }
             GameObject control = GameObject.Find("Control");
             MonoBehaviour[] scripts = control == null ? new MonoBehaviour[0] : control.GetComponents<MonoBehaviour>().ToArray();
             int argc = arg == null ? 0 : 1;

@@ -48,6 +48,13 @@ namespace SentryHost
                 "Icon_Rock", "Icon_Robot", "Icon_Tree" } },
         };
 
+        // The OnClick wiring of the buttons that the scripts switch on and off: the method, and its button's name
+        public static readonly Dictionary<string, string> Buttons = new Dictionary<string, string>
+        {
+            { "Play", "btnPlay" }, { "GoBack", "btnBack" }, { "ZoomIn", "btnZoomIn" }, { "ZoomOut", "btnZoomOut" },
+            { "Achievements_ViewLeaderboard", "btnViewLeaderboard" },
+        };
+
         // The scene's placeholder prefabs by name, for the buttons that hand one on (press CreateRobot robot)
         public static readonly Dictionary<string, GameObject> Prefabs = new Dictionary<string, GameObject>();
 

@@ -31,11 +31,13 @@ namespace Sentry.Tests
             Assert.Equal("World: Greenvale", d.Text("uiScreenTitle"));
             Assert.True(d.Control<Setup_LevelControl>().btnPlay.enabled);
 
-            // Land 2 is locked: Play is disabled
+            // Land 2 is locked: Play does not play it
             d.Run("tap x1.05y0z0", "frames 2");
             Assert.Equal(2, ApplicationModel.LandSelected);
             Assert.Equal("Land: Brook", d.Text("uiLandTitle"));
-            Assert.False(d.Control<Setup_LevelControl>().btnPlay.enabled);
+            d.Run("press Play", "frames 200");
+            Assert.Equal(Constants.cstScene_LevelSelect, d.Game.Scene);
+            Assert.StartsWith("1|0?0!1:0~2|1?0!1:0~", d.Saved("lc.dat"));
 
             d.Run("tap x0y0z0", "frames 2", "press Play");
             d.WaitFor(Constants.cstScene_Play);
@@ -76,15 +78,15 @@ namespace Sentry.Tests
         }
 
         [Fact]
-        public void ZoomButtonsChangeTheCameraView()
+        public void ZoomButtonsAreHiddenAndLeaveTheCameraView()
         {
             Driver d = LevelSelect(new Driver());
             d.Run("tap", "frames 2");
             Camera cam = d.Control<Setup_LevelControl>().levelSelectCamera;
-            d.Run("press ZoomIn", "press ZoomIn");
-            Assert.Equal(37f, cam.fieldOfView);
-            d.Run("press ZoomOut", "press ZoomOut");
-            Assert.Equal(40f, cam.fieldOfView);
+            float view = cam.fieldOfView;
+            d.Run("press ZoomIn", "press ZoomOut");
+            Assert.Equal(view, cam.fieldOfView);
+            Assert.Contains("press ZoomOut: btnZoomOut is disabled", d.Output.ToString());
         }
     }
 }

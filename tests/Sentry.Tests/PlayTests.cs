@@ -254,6 +254,9 @@ namespace Sentry.Tests
             Assert.True(st.MapCamera.enabled);
             Assert.False(st.playerCamera.enabled);
             Assert.Equal("Map - Meadow", d.Text("uiInfoText"));
+            // The zoom buttons are hidden: a press calls nothing
+            d.Run("press ZoomIn");
+            Assert.Contains("press ZoomIn: btnZoomIn is disabled", d.Output.ToString());
             d.Run("press ToggleMapView", "frames 1");
             Assert.False(st.MapCamera.enabled);
             Assert.True(st.playerCamera.enabled);
@@ -270,9 +273,6 @@ namespace Sentry.Tests
             // No looking around while the cross hairs are on
             d.Run("drag 1 0");
             Assert.Equal(Mathf.Repeat(y - 10, 360), robot.eulerAngles.y, 0.01);
-
-            d.Run("press ZoomIn");
-            Assert.Equal(57f, st.playerCamera.fieldOfView);
         }
     }
 }
