@@ -180,7 +180,7 @@ public class Block
         }
 
         IsStretching = !Finalize;
-        if (elapsedTime == 1.0f) { FinishedStretching = true; }
+        if (elapsedTime >= 1.0f) { FinishedStretching = true; IsStretching = false; }
     }
 
     public void ResetExtrasToHidden()
@@ -235,7 +235,7 @@ public class Block
         float elapsedTime = (Time.time - _imgtimeStartedFading) / _imgfadeTime;
 
         Image imgComponent = ImageExtraTransform.GetComponent<Image>();
-        Color currColor = new Color(imgComponent.color.r, imgComponent.color.g, imgComponent.color.b, 0.9f);
+        Color currColor = new Color(imgComponent.color.r, imgComponent.color.g, imgComponent.color.b, _imgfadeAmount);
 
         imgComponent.color = Finalize ? currColor : Color.Lerp(imgComponent.color, currColor, elapsedTime);
 
