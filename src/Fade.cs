@@ -22,10 +22,10 @@ public class Fade : MonoBehaviour
 
     private void Update()
     {
-        if (currentAlpha >= 255f) { return; }
+        if (currentAlpha > 255f) { return; }
 
         //for fading in, use >=
-        if (rend.materials[0].color.a >= 255.0f) { return; }
+        if (rend.materials[0].color.a >= 1.0f) { return; }
 
         Setup st = FindObjectOfType<Setup>();
         List<ItemColour> origCols = new List<ItemColour>();
@@ -46,7 +46,7 @@ public class Fade : MonoBehaviour
         int ii = 0;
         foreach (Material mat in rend.materials)
         {
-            mat.color = new Color(origCols[ii].itemColour.r, origCols[ii].itemColour.g, origCols[ii].itemColour.b, currentAlpha);
+            mat.color = new Color(origCols[ii].itemColour.r / 255f, origCols[ii].itemColour.g / 255f, origCols[ii].itemColour.b / 255f, currentAlpha / 255f);
             ii++;
         }
 
