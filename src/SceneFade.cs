@@ -89,6 +89,7 @@ public class SceneFade : MonoBehaviour {
 
 	public IEnumerator EndSceneRoutineAsync(string SceneToLoad) {
 		FadeImage.enabled = true;
+		yield return StartCoroutine("FadeOutRoutine");
 		Application.LoadLevelAsync(SceneToLoad);
 		yield break;	
 	}
