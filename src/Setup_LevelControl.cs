@@ -652,7 +652,7 @@ public class Setup_LevelControl : MonoBehaviour
                 {
                     firstTouchPoint = Input.GetTouch(0).position;
                 }
-                else if (Input.GetTouch(0).phase == TouchPhase.Ended || Input.GetTouch(0).phase == TouchPhase.Moved || Input.GetTouch(0).phase == TouchPhase.Stationary)
+                else if (Input.GetTouch(0).phase == TouchPhase.Ended)
                 {
                     secondTouchPoint = Input.GetTouch(0).position;
                     TouchCompleted = true;
