@@ -185,11 +185,12 @@ public class UIButtons : MonoBehaviour
                     else
                     {
                         //check the drain items and make sure rock isnt one of them
+                        vPos = new Vector3(rk.Position.x, rk.Position.y + st.RockHeight, rk.Position.z);
                         for (int i = 0; i < st.colGuardians.Count; i++)
                         {
-                            if ((object)rk != st.colGuardians[i].GetDrainItem())
+                            if ((object)rk == st.colGuardians[i].GetDrainItem())
                             {
-                                vPos = new Vector3(rk.Position.x, rk.Position.y + st.RockHeight, rk.Position.z);
+                                vPos = new Vector3();
                                 break;
                             }
                         }
