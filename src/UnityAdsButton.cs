@@ -75,11 +75,13 @@ public class UnityAdsButton : MonoBehaviour {
             // The user exited the video early
             case ShowResult.Skipped:
                 RewardResult = 2;
+                ShowingResult = false;
                 break;
 
             // Something failed, reset the reward state
             case ShowResult.Failed:
                 RewardResult = -1;
+                ShowingResult = false;
                 break;
         }
     }
