@@ -474,7 +474,7 @@ public class Setup : MonoBehaviour {
 											 .ToList();
 
 		// Choose one at random to be the guardian's start point block
-		GuardianStartingBlock = highestBlocks[rnd.Next(0, highestBlocks.Count - 1)];
+		GuardianStartingBlock = highestBlocks[rnd.Next(0, highestBlocks.Count)];
 
 		// Find all blocks that are the lowest in the land
 		List<Block> lowestBlocks = colBlocks.Where(m => m.Position.y == colBlocks.Min(a => a.Position.y))
@@ -505,7 +505,7 @@ public class Setup : MonoBehaviour {
 		}
 
 		// Choose one block at random for the player's start point.
-		PlayerStartingBlock = lowestBlocksPlayer[rnd.Next(0, lowestBlocksPlayer.Count - 1)];
+		PlayerStartingBlock = lowestBlocksPlayer[rnd.Next(0, lowestBlocksPlayer.Count)];
 
 		// Level one neighbouring block in the block collection with the player's start block.
 
@@ -605,7 +605,7 @@ public class Setup : MonoBehaviour {
 				IsGuardian = false;
 				
 				// Randomly select one of the available blocks for the start position
-				sentryBlock = availableBlocks[rnd.Next(0, availableBlocks.Count - 1)];
+				sentryBlock = availableBlocks[rnd.Next(0, availableBlocks.Count)];
 				
 				vctPos = new Vector3(sentryBlock.Position.x, sentryBlock.Position.y + (float)sentryBlock.Height / 2, sentryBlock.Position.z);
 			}
@@ -1084,7 +1084,7 @@ public class Setup : MonoBehaviour {
 				
 		System.Random rnd = new System.Random();
 		
-		Block b2 = b1[rnd.Next(0, b1.Count - 1)];
+		Block b2 = b1[rnd.Next(0, b1.Count)];
 		
 		Vector3 vctPos = new Vector3(b2.Position.x, b2.Position.y + (float)b2.Height / 2, b2.Position.z);
 		
@@ -1793,7 +1793,7 @@ public class Setup : MonoBehaviour {
 			// Robot converts to a tree on a random empty block
 			List<Block> b2 = GetEmptyBlocks();
 			
-			b = b2[rnd.Next(0, b2.Count - 1)];
+			b = b2[rnd.Next(0, b2.Count)];
 			
 			vctPos = new Vector3(b.Position.x, b.Position.y + (float)b.Height / 2, b.Position.z);
 			
@@ -1824,7 +1824,7 @@ public class Setup : MonoBehaviour {
 			List<Block> b2 = GetEmptyBlocks();
 			
 			if (!RockOnBlock(fromTransform.position)) {
-				b = b2[rnd.Next(0, b2.Count - 1)];
+				b = b2[rnd.Next(0, b2.Count)];
 				
 				vctPos = new Vector3(b.Position.x, b.Position.y + (float)b.Height / 2, b.Position.z);
 			} else {
@@ -1846,7 +1846,7 @@ public class Setup : MonoBehaviour {
 			Utilities.PlayCreateParticles(tempObject, 0.1f);
 			//---------------------------------------------
 			// Rock converts to a tree on a random empty block
-			b = b2[rnd.Next(0, b2.Count - 1)];
+			b = b2[rnd.Next(0, b2.Count)];
 			
 			vctPos = new Vector3(b.Position.x, b.Position.y + (float)b.Height / 2, b.Position.z);
 			
@@ -1963,11 +1963,13 @@ public class Setup : MonoBehaviour {
 		for (int i = 0; i < rn.materials.Count(); i++) {
 			c = rn.materials[i].color;
 			
+			float r = c.r;
+			
 			c.r = c.g;
 			
 			c.g = c.b;
 			
-			c.b = c.r;
+			c.b = r;
 			
 			c.a = 1f;
 			

@@ -171,8 +171,8 @@ public class Setup_GameComplete : MonoBehaviour
             if (colBlocks[SetupNewLandIndex].BlockTransform != null) {
                 if ((Camera.main.transform.position.x <= colBlocks[SetupNewLandIndex].BlockTransform.position.x) && (!LoadingLand)) {
                     LoadingLand = true;
-                    CurrentLand--;
                     if (CurrentLand >= 1) {
+                        CurrentLand--;
                         SetupFlyover(CurrentLand);
                         BlockSizeCount = CreateBlockStartIndex;
                         TimeTicker = 0f;

@@ -215,7 +215,7 @@ public class Setup_Title : MonoBehaviour {
 
 		// Find blocks where the height is the greatest
 		List<Block> tallBlocks = colBlocks.Where (m => m.Position.y == colBlocks.Max (a => a.Position.y)).ToList ();
-		GuardianStartingBlock = tallBlocks[rnd.Next(0, tallBlocks.Count - 1)];
+		GuardianStartingBlock = tallBlocks[rnd.Next(0, tallBlocks.Count)];
 
 		// Remove all current robots
 		if(colRobots.Count > 0)
@@ -227,7 +227,7 @@ public class Setup_Title : MonoBehaviour {
 		}
 		colRobots.Clear ();
 
-		Block otherBlock = colBlocks.Where (a => a != GuardianStartingBlock).ToList() [rnd.Next (0, colBlocks.Count - 2)];
+		Block otherBlock = colBlocks.Where (a => a != GuardianStartingBlock).ToList() [rnd.Next (0, colBlocks.Count - 1)];
 		Vector3 robotPos = new Vector3 (otherBlock.Position.x, otherBlock.Position.y + otherBlock.Height / 2, otherBlock.Position.z);
 
 		Transform newRobot = (Transform)Instantiate(robot, robotPos, Quaternion.identity);
@@ -664,8 +664,8 @@ public class Setup_Title : MonoBehaviour {
 			
 			if (TimeStartedFade >= 0.2f)
 			{
-				colRobots[colRobots.Count - 1].StartFade (1, 1, false);
-				Assets.Scripts.Utilities.PlayCreateParticles(colRobots[colRobots.Count - 1].BlockTransform, 0.1f);
+				colRobots[0].StartFade (1, 1, false);
+				Assets.Scripts.Utilities.PlayCreateParticles(colRobots[0].BlockTransform, 0.1f);
 				PlayerFaded = true;
 				TimeStartedFade = 0;
 			}
