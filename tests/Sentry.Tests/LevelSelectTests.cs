@@ -1,4 +1,6 @@
+using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -31,6 +33,18 @@ namespace Sentry.Tests
             Assert.Equal("World: Greenvale", d.Text("uiScreenTitle"));
             Assert.True(d.Control<Setup_LevelControl>().btnPlay.enabled);
 
+            // A finger held still on a block is a tap only once it lifts
+            Renderer land3 = GameObject.Find("x2.1y0z0").GetComponent<Renderer>();
+            Vector3 point = Camera.main.WorldToScreenPoint(land3.bounds.center + new Vector3(0, land3.bounds.extents.y, 0));
+            foreach (TouchPhase phase in new[] { TouchPhase.Began, TouchPhase.Stationary, TouchPhase.Stationary, TouchPhase.Ended })
+            {
+                Assert.Equal(1, ApplicationModel.LandSelected);
+                Input.Touches.Clear();
+                Input.Touches.Add(new Touch { position = new Vector2(point.x, point.y), phase = phase });
+                d.Run("frames 1");
+            }
+            Assert.Equal(3, ApplicationModel.LandSelected);
+
             // Land 2 is locked: Play does not play it
             d.Run("tap x1.05y0z0", "frames 2");
             Assert.Equal(2, ApplicationModel.LandSelected);
@@ -38,6 +52,10 @@ namespace Sentry.Tests
             d.Run("press Play", "frames 200");
             Assert.Equal(Constants.cstScene_LevelSelect, d.Game.Scene);
             Assert.StartsWith("1|0?0!1:0~2|1?0!1:0~", d.Saved("lc.dat"));
+            // The selected block has finished stretching, and the icons above the blocks have faded in
+            List<Block> blocks = (List<Block>)typeof(Setup_LevelControl).GetField("colBlocks", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(d.Control<Setup_LevelControl>());
+            Assert.True(blocks[1].FinishedStretching);
+            Assert.Equal(1f, d.Find<Image>("_img_land0").color.a);
 
             d.Run("tap x0y0z0", "frames 2", "press Play");
             d.WaitFor(Constants.cstScene_Play);

@@ -50,10 +50,10 @@ namespace Sentry.Tests
             d.Run("frames 1");
             Assert.Equal(0f, rock.GetComponent<Renderer>().materials[0].color.a);
             d.Run("frames 3");
-            Color c = rock.GetComponent<Renderer>().materials[0].color;
-            Color32 original = st.Rock_OriginalColours[0].itemColour;
-            Assert.Equal(new Color(original.r, original.g, original.b, 1f), new Color(c.r, c.g, c.b, 1f));   // on the 0-255 scale of Color32
-            Assert.Equal(3f, c.a);
+            Color original = st.Rock_OriginalColours[0].itemColour;
+            Assert.Equal(new Color(original.r, original.g, original.b, 3 / 255f), rock.GetComponent<Renderer>().materials[0].color);
+            d.Run("frames 260");
+            Assert.Equal(original, rock.GetComponent<Renderer>().materials[0].color);
         }
 
         [Fact]
@@ -66,13 +66,17 @@ namespace Sentry.Tests
             FieldInfo result = typeof(UnityAdsButton).GetField("RewardResult", BindingFlags.NonPublic | BindingFlags.Instance);
             FieldInfo showing = typeof(UnityAdsButton).GetField("ShowingResult", BindingFlags.NonPublic | BindingFlags.Instance);
 
+            // An ad skipped or failed earns no reward message
             d.Run("frames 2", "ad skipped", "click");
             Assert.Equal(2, result.GetValue(button));
-            Assert.True((bool)showing.GetValue(button));
-            d.Run("click");
+            Assert.False((bool)showing.GetValue(button));
+            d.Run("ad failed", "click");
             Assert.False((bool)showing.GetValue(button));
             d.Run("ad finished", "click");
             Assert.Equal(1, result.GetValue(button));
+            Assert.True((bool)showing.GetValue(button));
+            d.Run("click");
+            Assert.False((bool)showing.GetValue(button));
         }
 
         [Fact]

@@ -13,14 +13,18 @@ namespace Sentry.Tests
             o.BlockTransform.LookAt(new Vector3(point.x, o.BlockTransform.position.y, point.z));
         }
 
-        // A robot created on an empty block that the guardian G doesn't see in line with the player: the land's
-        // energy goes out of balance
-        static Robot CreateRobot(Driver d, Setup st, Guardian g = null)
+        // Selects an empty block that the guardian G doesn't see in line with the player
+        static void SelectBlockAside(Setup st, Guardian g)
         {
-            g = g ?? st.colGuardians[0];
             Vector3 at = g.BlockTransform.position, player = st.GetPlayerRobot().BlockTransform.position - at;
             Driver.Select(st, Driver.EmptyBlocks(st).First(b =>
                 Vector3.Angle(new Vector3(player.x, 0, player.z), new Vector3(b.Position.x - at.x, 0, b.Position.z - at.z)) > 30));
+        }
+
+        // A robot created on such a block: the land's energy goes out of balance
+        static Robot CreateRobot(Driver d, Setup st, Guardian g = null)
+        {
+            SelectBlockAside(st, g ?? st.colGuardians[0]);
             d.Run("press CreateRobot robot", "frames 1");
             return st.colRobots.Last();
         }
@@ -140,6 +144,27 @@ namespace Sentry.Tests
             Assert.NotEqual(from, st.GetPlayerBlock(player.BlockTransform.position));
             Assert.Empty(st.colMeanies);
             Assert.Contains(st.colTrees, t => t.BlockTransform.position == meanie.BlockTransform.position);
+        }
+
+        [Fact]
+        public void NothingIsCreatedOnARockThatASentryDrains()
+        {
+            Driver d = new Driver();
+            Setup st = d.Play(20);
+            Guardian sentry = st.colGuardians.Single(a => !a.Primary);
+            st.colGuardians.Single(a => a.Primary).Absorbed = true;
+            SelectBlockAside(st, sentry);
+            d.Run("press CreateRock rock", "frames 1");
+            Rock rock = st.colRocks.Single();
+            Face(sentry, rock.BlockTransform.position);
+            d.Run("frames 2");
+            Assert.Same(rock, sentry.GetDrainItem());
+
+            float energy = st.GetPlayerRobot().EnergyLevel;
+            Driver.Select(st, rock);
+            d.Run("press CreateRock rock", "press CreateRobot robot", "frames 1");
+            Assert.Single(st.colRocks);
+            Assert.Equal(energy, st.GetPlayerRobot().EnergyLevel);
         }
 
         [Fact]

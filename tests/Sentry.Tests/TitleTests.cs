@@ -10,13 +10,21 @@ namespace Sentry.Tests
     public class TitleTests
     {
         [Fact]
-        public void SplashLoadsTheTitleAfterOneSecond()
+        public void SplashFadesToBlackAfterOneSecondThenLoadsTheTitle()
         {
             Driver d = new Driver();
             d.Game.Load(Scenes.Splash);
-            d.Run("frames 45");
+            d.Run("frames 55");
             Assert.Equal(Scenes.Splash, d.Game.Scene);
-            d.WaitFor(Constants.cstScene_Title, 10);
+            Image fade = d.Find<Image>("SceneFade");
+            float alpha = 0f;
+            for (int i = 0; i < 60 && d.Game.Scene == Scenes.Splash; i++)
+            {
+                alpha = fade.color.a;
+                d.Game.Frame();
+            }
+            Assert.True(alpha >= 0.95f);
+            d.WaitFor(Constants.cstScene_Title, 1);
             d.Run("frames 1");
             Assert.True(ApplicationModel.TitleLoaded);
         }
