@@ -46,7 +46,8 @@ public class Fade : MonoBehaviour
         int ii = 0;
         foreach (Material mat in rend.materials)
         {
-            mat.color = new Color(origCols[ii].itemColour.r / 255f, origCols[ii].itemColour.g / 255f, origCols[ii].itemColour.b / 255f, currentAlpha / 255f);
+            Color original = (Color)origCols[ii].itemColour;
+            mat.color = new Color(original.r, original.g, original.b, currentAlpha / 255f);
             ii++;
         }
 
