@@ -278,7 +278,7 @@ namespace SentryHost
         }
 
         // The screen centre, or OBJECT's point on the screen as the main camera sees it
-        Vector3? ScreenPoint(string name)
+        public Vector3? ScreenPoint(string name)
         {
             if (name == null) return new Vector3(Screen.width / 2f, Screen.height / 2f, 0);
             GameObject go = GameObject.Find(name);

@@ -34,8 +34,7 @@ namespace Sentry.Tests
             Assert.True(d.Control<Setup_LevelControl>().btnPlay.enabled);
 
             // A finger held still on a block is a tap only once it lifts
-            Renderer land3 = GameObject.Find("x2.1y0z0").GetComponent<Renderer>();
-            Vector3 point = Camera.main.WorldToScreenPoint(land3.bounds.center + new Vector3(0, land3.bounds.extents.y, 0));
+            Vector3 point = d.Game.ScreenPoint("x2.1y0z0").Value;
             foreach (TouchPhase phase in new[] { TouchPhase.Began, TouchPhase.Stationary, TouchPhase.Stationary, TouchPhase.Ended })
             {
                 Assert.Equal(1, ApplicationModel.LandSelected);
