@@ -79,43 +79,43 @@ public static class ApplicationModel
 	}
 	public static void SetSkyboxes(Material sky1, Material sky2, Material sky3, Material sky4)
 	{
-		ApplicationModel.SkyBoxes = new List<Material>();
-		ApplicationModel.SkyBoxes.Add(sky1);
-		ApplicationModel.SkyBoxes.Add(sky2);
-		ApplicationModel.SkyBoxes.Add(sky3);
-		ApplicationModel.SkyBoxes.Add(sky4);
+		SkyBoxes = new List<Material>();
+		SkyBoxes.Add(sky1);
+		SkyBoxes.Add(sky2);
+		SkyBoxes.Add(sky3);
+		SkyBoxes.Add(sky4);
 	}
 	public static void SetSkyboxColors(Color sky1, Color sky2, Color sky3, Color sky4)
 	{
-		ApplicationModel.SkyboxColors = new List<Color>();
-		ApplicationModel.SkyboxColors.Add(sky1);
-		ApplicationModel.SkyboxColors.Add(sky2);
-		ApplicationModel.SkyboxColors.Add(sky3);
-		ApplicationModel.SkyboxColors.Add(sky4);
+		SkyboxColors = new List<Color>();
+		SkyboxColors.Add(sky1);
+		SkyboxColors.Add(sky2);
+		SkyboxColors.Add(sky3);
+		SkyboxColors.Add(sky4);
 	}
 	public static void InitHeightMap(Texture2D hm, int width, int height, int LandCount = 1)
 	{
-		ApplicationModel.HeightMapTexture = hm;
-		ApplicationModel.HeightMap = new float[LandCount, width, height];
+		HeightMapTexture = hm;
+		HeightMap = new float[LandCount, width, height];
 	}
 	public static void SetupHeightMap(int LevelNumber, int LevelHeight, int LevelWidth)
 	{
-		if (ApplicationModel.LastLandPlayed == LevelNumber)
+		if (LastLandPlayed == LevelNumber)
 		{
 			return;
 		}
-		ApplicationModel.LastLandPlayed = LevelNumber;
-		ApplicationModel.HeightMapGenerated = true;
+		LastLandPlayed = LevelNumber;
+		HeightMapGenerated = true;
 		for (int i = LevelNumber - 1; i < LevelNumber; i++)
 		{
 			for (int j = 0; j < LevelHeight; j++)
 			{
 				for (int k = 0; k < LevelWidth; k++)
 				{
-					int num = i % 10 * Convert.ToInt32(LevelWidth) + k;
-					int num2 = Mathf.FloorToInt(Convert.ToSingle(i) / 10f) * Convert.ToInt32(LevelHeight) + j;
-					float grayscale = ApplicationModel.HeightMapTexture.GetPixel(num, num2).grayscale;
-					ApplicationModel.HeightMap[0, k, j] = 10f * grayscale;
+					int x = i % 10 * LevelWidth + k;
+					int y = Mathf.FloorToInt(Convert.ToSingle(i) / 10f) * LevelHeight + j;
+					float grayscale = HeightMapTexture.GetPixel(x, y).grayscale;
+					HeightMap[0, k, j] = 10f * grayscale;
 				}
 			}
 		}
@@ -128,10 +128,10 @@ public static class ApplicationModel
 			{
 				for (int k = 0; k < LevelWidth; k++)
 				{
-					int num = i % 10 * Convert.ToInt32(LevelWidth) + k;
-					int num2 = Mathf.FloorToInt(Convert.ToSingle(i) / 10f) * Convert.ToInt32(LevelHeight) + j;
-					float grayscale = ApplicationModel.HeightMapTexture.GetPixel(num, num2).grayscale;
-					ApplicationModel.HeightMap[i, k, j] = 10f * grayscale;
+					int x = i % 10 * LevelWidth + k;
+					int y = Mathf.FloorToInt(Convert.ToSingle(i) / 10f) * LevelHeight + j;
+					float grayscale = HeightMapTexture.GetPixel(x, y).grayscale;
+					HeightMap[i, k, j] = 10f * grayscale;
 				}
 			}
 		}
@@ -139,8 +139,8 @@ public static class ApplicationModel
 	public static string GetAchievementID(int worldID = -1)
 	{
 		string result = string.Empty;
-		int num = (worldID == -1) ? ApplicationModel.WorldSelected : worldID;
-		switch (num)
+		int world = (worldID == -1) ? WorldSelected : worldID;
+		switch (world)
 		{
 		case 1:
 			result = "ACHIEVEMENT_ID_WORLD_1";
@@ -174,34 +174,31 @@ public static class ApplicationModel
 	}
 	public static void ReadSettings()
 	{
-		string text = ApplicationModel.ReadSettingsDataFile();
-		if (text == null)
+		string settingsData = ReadSettingsDataFile();
+		if (settingsData == null)
 		{
-			text = "0|1|1|1|0";
-			ApplicationModel.SaveSettingsDataFile(text);
+			settingsData = "0|1|1|1|0";
+			SaveSettingsDataFile(settingsData);
 		}
-		string[] array = text.Split(new char[]
-		{
-			'|'
-		});
-		ApplicationModel.WasSignedIntoGPS = Convert.ToBoolean(Convert.ToInt16(array[0]));
-		ApplicationModel.GraphicsQuality = Convert.ToInt16(array[1]);
-		ApplicationModel.PlayMusic = Convert.ToBoolean(Convert.ToInt16(array[2]));
-		ApplicationModel.PlayAudio = Convert.ToBoolean(Convert.ToInt16(array[3]));
-		ApplicationModel.StartingEnergyReward = Convert.ToInt16(array[4]);
-		ApplicationModel.AlreadyReadSettings = true;
+		string[] settings = settingsData.Split('|');
+		WasSignedIntoGPS = Convert.ToBoolean(Convert.ToInt16(settings[0]));
+		GraphicsQuality = Convert.ToInt16(settings[1]);
+		PlayMusic = Convert.ToBoolean(Convert.ToInt16(settings[2]));
+		PlayAudio = Convert.ToBoolean(Convert.ToInt16(settings[3]));
+		StartingEnergyReward = Convert.ToInt16(settings[4]);
+		AlreadyReadSettings = true;
 	}
 	public static string ConstructSettingsData()
 	{
-		string[] value = new string[]
+		string[] settings = new string[]
 		{
-			ApplicationModel.GPSSignedIn ? "1" : "0",
-			ApplicationModel.GraphicsQuality.ToString(),
-			ApplicationModel.PlayMusic ? "1" : "0",
-			ApplicationModel.PlayAudio ? "1" : "0",
-			ApplicationModel.StartingEnergyReward.ToString()
+			GPSSignedIn ? "1" : "0",
+			GraphicsQuality.ToString(),
+			PlayMusic ? "1" : "0",
+			PlayAudio ? "1" : "0",
+			StartingEnergyReward.ToString()
 		};
-		return string.Join("|", value);
+		return string.Join("|", settings);
 	}
 	private static string ReadLandDataFile()
 	{
@@ -210,76 +207,73 @@ public static class ApplicationModel
 	}
 	public static void ReadLands()
 	{
-		ApplicationModel.LandCollection.Clear();
-		string text = ApplicationModel.ReadLandDataFile();
-		if (text == null)
+		LandCollection.Clear();
+		string landData = ReadLandDataFile();
+		if (landData == null)
 		{
-			text = ApplicationModel.ConstructLandsDatafile(true);
-			ApplicationModel.SaveLandDataFile(text);
+			landData = ConstructLandsDatafile(true);
+			SaveLandDataFile(landData);
 		}
-		string[] array = text.Split(new char[]
+		string[] lands = landData.Split('~');
+		for (int i = 0; i < lands.GetUpperBound(0); i++)
 		{
-			'~'
-		});
-		for (int i = 0; i < array.GetUpperBound(0); i++)
-		{
-			int lNumber = Convert.ToInt16(array[i].Substring(0, array[i].IndexOf("|")));
-			int num = Convert.ToInt16(array[i].Substring(array[i].IndexOf("|") + 1, 1));
-			int num2 = Convert.ToInt16(array[i].Substring(array[i].IndexOf("?") + 1, 1));
-			int num3 = Convert.ToInt16(array[i].Substring(array[i].IndexOf("!") + 1, 1));
-			float bestEnergy = (float)Convert.ToDouble(array[i].Substring(array[i].IndexOf(":") + 1));
-			ApplicationModel.LandCollection.Add(new Land
+			int lNumber = Convert.ToInt16(lands[i].Substring(0, lands[i].IndexOf("|")));
+			int locked = Convert.ToInt16(lands[i].Substring(lands[i].IndexOf("|") + 1, 1));
+			int played = Convert.ToInt16(lands[i].Substring(lands[i].IndexOf("?") + 1, 1));
+			int firstPlay = Convert.ToInt16(lands[i].Substring(lands[i].IndexOf("!") + 1, 1));
+			float bestEnergy = (float)Convert.ToDouble(lands[i].Substring(lands[i].IndexOf(":") + 1));
+			LandCollection.Add(new Land
 			{
 				LandNumber = lNumber,
-				Locked = ((num == 1) ? true : false),
-				Played = ((num2 == 1) ? true : false),
-				FirstPlay = ((num3 == 1) ? true : false),
+				Locked = locked == 1,
+				Played = played == 1,
+				FirstPlay = firstPlay == 1,
 				BestEnergyLeft = bestEnergy
 			});
 		}
-		ApplicationModel.AlreadyReadWorlds = true;
+		AlreadyReadWorlds = true;
 	}
 	public static string ConstructLandsDatafile(bool Initialize)
 	{
-		string text = string.Empty;
-		int num = 0;
+		string landData = string.Empty;
+		int locked = 0;
 		if (Initialize)
 		{
 			for (int i = 0; i < Constants.cstTotalLands; i++)
 			{
-				num = ((i == 0) ? 0 : 1);
-				text = text + (i + 1).ToString() + "|" + num.ToString() + "?0!1:0~";
+				locked = ((i == 0) ? 0 : 1);
+				landData = landData + (i + 1).ToString() + "|" + locked.ToString() + "?0!1:0~";
 			}
 		}
 		else
 		{
 			for (int i = 0; i < Constants.cstTotalLands; i++)
 			{
-				text = text + (i + 1).ToString() + "|" + (ApplicationModel.LandCollection[i].Locked ? "1" : "0") + "?" + (ApplicationModel.LandCollection[i].Played ? "1" : "0") + "!" + (ApplicationModel.LandCollection[i].FirstPlay ? "1" : "0") + ":" + ApplicationModel.LandCollection[i].BestEnergyLeft.ToString() + "~";
+				landData = landData + (i + 1).ToString() + "|" + (LandCollection[i].Locked ? "1" : "0") + "?" + (LandCollection[i].Played ? "1" : "0") + "!" + (LandCollection[i].FirstPlay ? "1" : "0") + ":" + LandCollection[i].BestEnergyLeft.ToString() + "~";
 			}
 		}
-		return text;
+		return landData;
 	}
 	public static void ShowLeaderboardGPS()
 	{
-		ApplicationModel.GPSAchievements.OnShowLeaderBoard("LEADERBOARD_ID");
+		GPSAchievements.OnShowLeaderBoard("LEADERBOARD_ID");
 	}
 	public static void ShowAchievementsGPS()
 	{
-		ApplicationModel.GPSAchievements.OnShowAchievements();
+		GPSAchievements.OnShowAchievements();
 	}
 	public static void SignInGPS(bool Silent)
 	{
-		if (!ApplicationModel.GPSAchievements.IsAuthenticated())
+		if (!GPSAchievements.IsAuthenticated())
 		{
-			ApplicationModel.GPSAchievements.Start();
-			ApplicationModel.GPSAchievements.LogIn(Silent);
-			ApplicationModel.GPSSignedIn = true;
+			GPSAchievements.Start();
+			GPSAchievements.LogIn(Silent);
+			GPSSignedIn = true;
 		}
 		else
 		{
-			ApplicationModel.GPSAchievements.OnLogOut();
-			ApplicationModel.GPSSignedIn = false;
+			GPSAchievements.OnLogOut();
+			GPSSignedIn = false;
 		}
 	}
 	public static void UpdateGraphicsSettings()
@@ -287,7 +281,7 @@ public static class ApplicationModel
 		QualitySettings.vSyncCount = 0;
 		Application.targetFrameRate = 30;
 		QualitySettings.shadowDistance = 10f;
-		if (ApplicationModel.GraphicsQuality == 0)
+		if (GraphicsQuality == 0)
 		{
 			QualitySettings.DecreaseLevel(false);
 			QualitySettings.DecreaseLevel(false);
@@ -302,28 +296,22 @@ public static class ApplicationModel
 	}
 	public static void UnlockLand(int LandNumber)
 	{
-		ApplicationModel.LandCollection[LandNumber].Locked = false;
+		LandCollection[LandNumber].Locked = false;
 	}
 	public static void ReadWorldLandNames()
 	{
 		TextAsset textAsset = (TextAsset)Resources.Load(Constants.cstWorldLandNamesFilename, typeof(TextAsset));
-		ApplicationModel._colWorldNames.Clear();
-		ApplicationModel._colLandNames.Clear();
-		string[] array = textAsset.text.Split(new char[]
+		_colWorldNames.Clear();
+		_colLandNames.Clear();
+		string[] worlds = textAsset.text.Split('~');
+		string[] landNames = null;
+		for (int i = 0; i < worlds.GetUpperBound(0); i++)
 		{
-			'~'
-		});
-		string[] array2 = null;
-		for (int i = 0; i < array.GetUpperBound(0); i++)
-		{
-			ApplicationModel._colWorldNames.Add(array[i].Substring(0, array[i].IndexOf("|")));
-			array2 = array[i].Substring(array[i].IndexOf("|") + 1).Split(new char[]
+			_colWorldNames.Add(worlds[i].Substring(0, worlds[i].IndexOf("|")));
+			landNames = worlds[i].Substring(worlds[i].IndexOf("|") + 1).Split(',');
+			for (int j = 0; j <= landNames.GetUpperBound(0); j++)
 			{
-				','
-			});
-			for (int j = 0; j <= array2.GetUpperBound(0); j++)
-			{
-				ApplicationModel._colLandNames.Add(array2[j]);
+				_colLandNames.Add(landNames[j]);
 			}
 		}
 	}
