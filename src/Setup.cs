@@ -3050,14 +3050,14 @@ public class Setup : MonoBehaviour {
 				
 				switch (AdRewardResult) {
 					// Success
-					case 1:
+					case (int)Constants.AdResult.Finished:
 						if (!RewardAdded) {
 							ShowMenu(21);
 						}
 						break;
 					// Failed
-					case -2:
-					case 2:
+					case (int)Constants.AdResult.Failed:
+					case (int)Constants.AdResult.Skipped:
 						CloseMenu(20);
 						ApplicationModel.StartingEnergyReward = 0;
 						break;

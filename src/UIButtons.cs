@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
+using UnityEngine.Advertisements;
 using Assets.Scripts;
 
 public class UIButtons : MonoBehaviour
@@ -12,15 +13,15 @@ public class UIButtons : MonoBehaviour
 
     public void ShowVideoAd()
     {
-        Setup st = base.GetComponent<Setup>();
+        Setup st = GetComponent<Setup>();
         if (st.AdRewardResult == -1)
         {
-            if (UnityEngine.Advertisements.Advertisement.IsReady(zoneID))
+            if (Advertisement.IsReady(zoneID))
             {
                 Utilities.AddAnalyticsVideoAdStarted(1);
-                UnityEngine.Advertisements.ShowOptions options = new UnityEngine.Advertisements.ShowOptions();
+                ShowOptions options = new ShowOptions();
                 options.resultCallback = HandleVideoAdResult;
-                UnityEngine.Advertisements.Advertisement.Show(zoneID, options);
+                Advertisement.Show(zoneID, options);
             }
         }
         else
@@ -29,19 +30,19 @@ public class UIButtons : MonoBehaviour
         }
     }
 
-    void HandleVideoAdResult(UnityEngine.Advertisements.ShowResult result)
+    void HandleVideoAdResult(ShowResult result)
     {
-        Setup st = base.GetComponent<Setup>();
+        Setup st = GetComponent<Setup>();
         switch (result)
         {
-            case UnityEngine.Advertisements.ShowResult.Finished:
-                st.AdRewardResult = 1;
+            case ShowResult.Finished:
+                st.AdRewardResult = (int)Constants.AdResult.Finished;
                 break;
-            case UnityEngine.Advertisements.ShowResult.Skipped:
-                st.AdRewardResult = 2;
+            case ShowResult.Skipped:
+                st.AdRewardResult = (int)Constants.AdResult.Skipped;
                 break;
-            case UnityEngine.Advertisements.ShowResult.Failed:
-                st.AdRewardResult = -2;
+            case ShowResult.Failed:
+                st.AdRewardResult = (int)Constants.AdResult.Failed;
                 break;
         }
         Utilities.AddAnalyticsVideoAdResult(1, st.AdRewardResult);
@@ -49,13 +50,13 @@ public class UIButtons : MonoBehaviour
 
     public void HideAdRewards()
     {
-        Setup st = base.GetComponent<Setup>();
+        Setup st = GetComponent<Setup>();
         st.CloseMenu(20, false);
     }
 
     public void TogglePause()
     {
-        Setup st = base.GetComponent<Setup>();
+        Setup st = GetComponent<Setup>();
         st.Paused = !st.Paused;
         st.PauseChanged = true;
         Utilities.PlaySound(st.acMenuTap);
@@ -63,7 +64,7 @@ public class UIButtons : MonoBehaviour
 
     public void Achievements_SignIn()
     {
-        Setup st = base.GetComponent<Setup>();
+        Setup st = GetComponent<Setup>();
         Utilities.PlaySound(st.acMenuTap);
         ApplicationModel.SignInGPS(false);
         ApplicationModel.SaveSettingsDataFile(ApplicationModel.ConstructSettingsData());
@@ -71,39 +72,39 @@ public class UIButtons : MonoBehaviour
 
     public void Achievements_ViewLeaderboard()
     {
-        Setup st = base.GetComponent<Setup>();
+        Setup st = GetComponent<Setup>();
         Utilities.PlaySound(st.acMenuTap);
         ApplicationModel.ShowLeaderboardGPS();
     }
 
     public void Achievements_ViewAchievements()
     {
-        Setup st = base.GetComponent<Setup>();
+        Setup st = GetComponent<Setup>();
         Utilities.PlaySound(st.acMenuTap);
         ApplicationModel.ShowAchievementsGPS();
     }
 
     public void QuitGame()
     {
-        Setup st = base.GetComponent<Setup>();
+        Setup st = GetComponent<Setup>();
         st.CloseMenu(5, false);
     }
 
     public void CancelQuit()
     {
-        Setup st = base.GetComponent<Setup>();
+        Setup st = GetComponent<Setup>();
         st.CloseMenu(-1, false);
     }
 
     public void ShowMenu(int menuType)
     {
-        Setup st = base.GetComponent<Setup>();
+        Setup st = GetComponent<Setup>();
         st.ShowMenu(menuType);
     }
 
     public void Settings_ToggleAudio()
     {
-        Setup st = base.GetComponent<Setup>();
+        Setup st = GetComponent<Setup>();
         if (st.SettingsMenuChanged) return;
         st.SettingsMenuChanged = true;
         Utilities.PlaySound(st.acMenuTap);
@@ -112,7 +113,7 @@ public class UIButtons : MonoBehaviour
 
     public void Settings_ToggleMusic()
     {
-        Setup st = base.GetComponent<Setup>();
+        Setup st = GetComponent<Setup>();
         if (st.SettingsMenuChanged) return;
         st.SettingsMenuChanged = true;
         Utilities.PlaySound(st.acMenuTap);
@@ -121,7 +122,7 @@ public class UIButtons : MonoBehaviour
 
     public void Settings_SetGraphicsLevel(int level)
     {
-        Setup st = base.GetComponent<Setup>();
+        Setup st = GetComponent<Setup>();
         if (st.SettingsMenuChanged) return;
         ApplicationModel.GraphicsQuality = level;
         st.SettingsMenuChanged = true;
@@ -130,7 +131,7 @@ public class UIButtons : MonoBehaviour
 
     public void ToggleMapView()
     {
-        Setup st = base.GetComponent<Setup>();
+        Setup st = GetComponent<Setup>();
         st.PlayerAttribs.ToggleMapView();
         st.MapViewChanged = true;
         Utilities.PlaySound(st.acMenuTap);
@@ -142,19 +143,19 @@ public class UIButtons : MonoBehaviour
 
     public void ZoomIn()
     {
-        Setup st = base.GetComponent<Setup>();
+        Setup st = GetComponent<Setup>();
         st.CameraZoomMouse(-3);
     }
 
     public void ZoomOut()
     {
-        Setup st = base.GetComponent<Setup>();
+        Setup st = GetComponent<Setup>();
         st.CameraZoomMouse(3);
     }
 
     public void ToggleCrossHairs()
     {
-        Setup st = base.GetComponent<Setup>();
+        Setup st = GetComponent<Setup>();
         st.PlayerAttribs.ToggleCrossHairs();
         st.CrossHairsChanged = true;
         Utilities.PlaySound(st.acMenuTap);
@@ -169,7 +170,7 @@ public class UIButtons : MonoBehaviour
         Block blk = st.colBlocks.Where(a => a.Selected).FirstOrDefault();
         if (blk != null && BlockIsEmpty(st, blk.Position))
         {
-            vPos = new Vector3(blk.Position.x, blk.Position.y + (float)blk.Height / 2, blk.Position.z);
+            vPos = new Vector3(blk.Position.x, blk.Position.y + blk.Height / 2, blk.Position.z);
         }
         else
         {
@@ -210,7 +211,7 @@ public class UIButtons : MonoBehaviour
         {
             if (BlockIsEmpty(st, blk.Position))
             {
-                vPos = new Vector3(blk.Position.x, blk.Position.y + (float)blk.Height / 2, blk.Position.z);
+                vPos = new Vector3(blk.Position.x, blk.Position.y + blk.Height / 2, blk.Position.z);
             }
         }
         return vPos;
@@ -218,7 +219,7 @@ public class UIButtons : MonoBehaviour
 
     public void CreateRock(Transform rock)
     {
-        Setup st = base.GetComponent<Setup>();
+        Setup st = GetComponent<Setup>();
         if (!(st.ItemSelected is Block) && !(st.ItemSelected is Rock)) //only icon selector
         {
             return;
@@ -234,12 +235,12 @@ public class UIButtons : MonoBehaviour
         Text ui = null;
         if (vPos != new Vector3(0, 0, 0))
         {
-            Transform RockTransform = (Transform)UnityEngine.Object.Instantiate(rock, vPos, Quaternion.identity);
+            Transform RockTransform = (Transform)Instantiate(rock, vPos, Quaternion.identity);
             RockTransform.name = "rock_x" + vPos.x.ToString() + "y" + vPos.y.ToString() + "z" + vPos.z.ToString();
             //create the draining ui text and hide it by default until needed for drain start, bakes
-            ui = UnityEngine.Object.Instantiate(st.uiDrainItemText);
+            ui = Instantiate(st.uiDrainItemText);
             ui.name = "drain_rock_x" + vPos.x.ToString() + "y" + vPos.y.ToString() + "z" + vPos.z.ToString();
-            ui.transform.parent = (Transform)st.canvas.transform;
+            ui.transform.parent = st.canvas.transform;
             ui.enabled = false;
             Rock colRock = new Rock(Constants.cstRockEnergyWorth) { DrainingLabel = ui, Height = st.RockHeight, Position = vPos, BlockTransform = RockTransform, Selected = false };
             st.colRocks.Add(colRock);
@@ -256,7 +257,7 @@ public class UIButtons : MonoBehaviour
 
     public void CreateRobot(Transform robot)
     {
-        Setup st = base.GetComponent<Setup>();
+        Setup st = GetComponent<Setup>();
         if (!(st.ItemSelected is Block) && !(st.ItemSelected is Rock)) //only icon selector
         {
             return;
@@ -272,12 +273,12 @@ public class UIButtons : MonoBehaviour
         Text ui = null;
         if (vPos != new Vector3(0, 0, 0))
         {
-            Transform RobotTransform = (Transform)UnityEngine.Object.Instantiate(robot, vPos, Quaternion.identity);
+            Transform RobotTransform = (Transform)Instantiate(robot, vPos, Quaternion.identity);
             RobotTransform.name = "robot_x" + vPos.x.ToString() + "y" + vPos.y.ToString() + "z" + vPos.z.ToString();
             //create the draining ui text and hide it by default until needed for drain start, bakes
-            ui = UnityEngine.Object.Instantiate(st.uiDrainItemText);
+            ui = Instantiate(st.uiDrainItemText);
             ui.name = "drain_robot_x" + vPos.x.ToString() + "y" + vPos.y.ToString() + "z" + vPos.z.ToString();
-            ui.transform.parent = (Transform)st.canvas.transform;
+            ui.transform.parent = st.canvas.transform;
             ui.enabled = false;
             Robot colRobot = new Robot(Constants.cstRobotEnergyWorth) { DrainingLabel = ui, Occupied = false, BlockTransform = RobotTransform, Selected = false };
             st.colRobots.Add(colRobot);
@@ -294,7 +295,7 @@ public class UIButtons : MonoBehaviour
 
     public void CreateTree(Transform tree)
     {
-        Setup st = base.GetComponent<Setup>();
+        Setup st = GetComponent<Setup>();
         if (!(st.ItemSelected is Block)) //only icon selector
         {
             return;
@@ -309,7 +310,7 @@ public class UIButtons : MonoBehaviour
         Vector3 vPos = GetBlockPos(st);
         if (vPos != new Vector3(0, 0, 0))
         {
-            Transform TreeTransform = (Transform)UnityEngine.Object.Instantiate(tree, vPos, Quaternion.identity);
+            Transform TreeTransform = (Transform)Instantiate(tree, vPos, Quaternion.identity);
             TreeTransform.name = "tree_x" + vPos.x.ToString() + "y" + vPos.y.ToString() + "z" + vPos.z.ToString();
             Tree colTree = new Tree(Constants.cstTreeEnergyWorth) { Position = vPos, BlockTransform = TreeTransform, Selected = false };
             st.colTrees.Add(colTree);
@@ -346,7 +347,7 @@ public class UIButtons : MonoBehaviour
 
     public void Teleport()
     {
-        Setup st = base.GetComponent<Setup>();
+        Setup st = GetComponent<Setup>();
         if (st.GetPlayerRobot().EnergyLevel <= Constants.cstTeleportEnergyWorth)
         {
             return;
@@ -360,7 +361,7 @@ public class UIButtons : MonoBehaviour
 
     public void Hyperspace()
     {
-        Setup st = base.GetComponent<Setup>();
+        Setup st = GetComponent<Setup>();
         Robot rb = st.GetPlayerRobot();
         if (rb.EnergyLevel <= Constants.cstHyperspaceEnergyWorth)
         {
@@ -405,7 +406,7 @@ public class UIButtons : MonoBehaviour
 
     public void Absorb()
     {
-        Setup st = base.GetComponent<Setup>();
+        Setup st = GetComponent<Setup>();
         Boolean ItemAbsorbed = false;
 
         System.Object obj = GetSelectedItem(st);

@@ -62,15 +62,15 @@ public class UIButtons_LevelSelect : MonoBehaviour {
         switch (result)
         {
             case ShowResult.Finished:
-                cs_setup.AdRewardResult = 1;
+                cs_setup.AdRewardResult = (int)Constants.AdResult.Finished;
                 break;
 
             case ShowResult.Skipped:
-                cs_setup.AdRewardResult = 2;
+                cs_setup.AdRewardResult = (int)Constants.AdResult.Skipped;
                 break;
 
             case ShowResult.Failed:
-                cs_setup.AdRewardResult = -2;
+                cs_setup.AdRewardResult = (int)Constants.AdResult.Failed;
                 break;
         }
 
