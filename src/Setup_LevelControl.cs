@@ -184,11 +184,11 @@ public class Setup_LevelControl : MonoBehaviour
         int ItteratorVertical = 0;
         int ItteratorHorizontal = 0;
 
-        for (int counter1 = 0; counter1 < WorldCount; counter1++)
+        for (int worldCounter = 0; worldCounter < WorldCount; worldCounter++)
         {
-            for (int counter2 = 0; counter2 < LandPerWorldCount; counter2++)
+            for (int rowCounter = 0; rowCounter < LandPerWorldCount; rowCounter++)
             {
-                for (int counter3 = 0; counter3 < LandCountPerContainer; counter3++)
+                for (int columnCounter = 0; columnCounter < LandCountPerContainer; columnCounter++)
                 {
                     //Determine which column in the library to use for this block's height.
                     if (ApplicationModel.LandCollection[LandCounter - 1].Locked == true)
@@ -206,10 +206,10 @@ public class Setup_LevelControl : MonoBehaviour
 
                     colBlocks.Add(new Block
                     {
-                        Position = new Vector3((counter3 + 0.05f * (counter3 + 0) + 6 * ItteratorHorizontal),
-                            (-1 * (counter2 + 0.05f * (counter2 + 0))) + (6 * ItteratorVertical), 0),
+                        Position = new Vector3((columnCounter + 0.05f * (columnCounter + 0) + 6 * ItteratorHorizontal),
+                            (-1 * (rowCounter + 0.05f * (rowCounter + 0))) + (6 * ItteratorVertical), 0),
                         Height = _blockSize,
-                        Worldnumber = counter1 + 1,
+                        Worldnumber = worldCounter + 1,
                         Landnumber = LandCounter
                     });
                     LandCounter++;
@@ -309,33 +309,33 @@ public class Setup_LevelControl : MonoBehaviour
 
     void DisplayUI(bool visible)
     {
-        GameObject UI_Button;
-        UI_Button = GameObject.Find("btnPlay");
+        GameObject playButton;
+        playButton = GameObject.Find("btnPlay");
 
-        GameObject UI_Button3; //btnBack
+        GameObject backButton;
 
-        UI_Button3 = GameObject.Find("btnBack");
+        backButton = GameObject.Find("btnBack");
 
-        GameObject Image1, Image2, Image3;
-        GameObject ImageText1, ImageText2, ImageText3;
-        Image1 = GameObject.Find("LockedImage");
-        ImageText1 = GameObject.Find("LockedIconText");
-        Image2 = GameObject.Find("UnlockedImage");
-        ImageText2 = GameObject.Find("UnlockedIconText");
-        Image3 = GameObject.Find("PlayedImage");
-        ImageText3 = GameObject.Find("PlayedIconText");
+        GameObject lockedImage, unlockedImage, playedImage;
+        GameObject lockedIconText, unlockedIconText, playedIconText;
+        lockedImage = GameObject.Find("LockedImage");
+        lockedIconText = GameObject.Find("LockedIconText");
+        unlockedImage = GameObject.Find("UnlockedImage");
+        unlockedIconText = GameObject.Find("UnlockedIconText");
+        playedImage = GameObject.Find("PlayedImage");
+        playedIconText = GameObject.Find("PlayedIconText");
 
-        UI_Button.GetComponent<Button>().enabled = visible;
-        UI_Button3.GetComponent<Button>().enabled = visible;
+        playButton.GetComponent<Button>().enabled = visible;
+        backButton.GetComponent<Button>().enabled = visible;
 
-        UI_Button.GetComponent<CanvasRenderer>().SetAlpha(visible ? 1.0f : 0f);
-        UI_Button3.GetComponent<CanvasRenderer>().SetAlpha(visible ? 1.0f : 0f);
-        Image1.GetComponent<CanvasRenderer>().SetAlpha(visible ? 1.0f : 0f);
-        Image2.GetComponent<CanvasRenderer>().SetAlpha(visible ? 1.0f : 0f);
-        Image3.GetComponent<CanvasRenderer>().SetAlpha(visible ? 1.0f : 0f);
-        ImageText1.GetComponent<CanvasRenderer>().SetAlpha(visible ? 1.0f : 0f);
-        ImageText2.GetComponent<CanvasRenderer>().SetAlpha(visible ? 1.0f : 0f);
-        ImageText3.GetComponent<CanvasRenderer>().SetAlpha(visible ? 1.0f : 0f);
+        playButton.GetComponent<CanvasRenderer>().SetAlpha(visible ? 1.0f : 0f);
+        backButton.GetComponent<CanvasRenderer>().SetAlpha(visible ? 1.0f : 0f);
+        lockedImage.GetComponent<CanvasRenderer>().SetAlpha(visible ? 1.0f : 0f);
+        unlockedImage.GetComponent<CanvasRenderer>().SetAlpha(visible ? 1.0f : 0f);
+        playedImage.GetComponent<CanvasRenderer>().SetAlpha(visible ? 1.0f : 0f);
+        lockedIconText.GetComponent<CanvasRenderer>().SetAlpha(visible ? 1.0f : 0f);
+        unlockedIconText.GetComponent<CanvasRenderer>().SetAlpha(visible ? 1.0f : 0f);
+        playedIconText.GetComponent<CanvasRenderer>().SetAlpha(visible ? 1.0f : 0f);
     }
 
     /// <summary>
@@ -757,12 +757,12 @@ public class Setup_LevelControl : MonoBehaviour
                 if (AdsAvailable == true)
                 {
                     //now process the movie-unlock button.
-                    Image _Image_1_Colour = animMovieUnlock.GetComponent<Image>();
+                    Image _movieUnlockImage = animMovieUnlock.GetComponent<Image>();
                     float t = Mathf.PingPong(Time.time, .5f) / .5f;
-                    _Image_1_Colour.color = Color.Lerp(Color.yellow, Color.clear, t);
-                    RawImage _Image_2_Colour = imgUnlock.GetComponent<RawImage>();
-                    Color _see = _Image_2_Colour.color;
-                    _Image_2_Colour.color = Color.Lerp(new Color(_see.r, _see.g, _see.b, 0f), new Color(_see.r, _see.g, _see.b, 1f), t);
+                    _movieUnlockImage.color = Color.Lerp(Color.yellow, Color.clear, t);
+                    RawImage _unlockImage = imgUnlock.GetComponent<RawImage>();
+                    Color _unlockColour = _unlockImage.color;
+                    _unlockImage.color = Color.Lerp(new Color(_unlockColour.r, _unlockColour.g, _unlockColour.b, 0f), new Color(_unlockColour.r, _unlockColour.g, _unlockColour.b, 1f), t);
 
                     txtMovieUnlock.enabled = true;
                     Assets.Scripts.Utilities.FlashUnlockText(txtMovieUnlock);
