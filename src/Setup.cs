@@ -587,14 +587,14 @@ public class Setup : MonoBehaviour {
 		
 		bool IsGuardian = false;
 		
-		Transform temp = null;
+		Transform newGuardian = null;
 		
 		Vector3 vctGPos = new Vector3();
 
 		Block sentryBlock = null;
 		
-		ParticleSystem dummyGuardianParticles = null,
-					   dummyDrainParticles = null;
+		ParticleSystem drainLineParticles = null,
+					   scanLineParticles = null;
 		
 		for (int i = 0; i < MaxSentriesAllowed + 1; i++) {
 			if (i == 0) {
@@ -611,68 +611,68 @@ public class Setup : MonoBehaviour {
 			}
 
 			// Create the guardian or sentry
-			temp = (Transform)Instantiate(guardian, vctPos, Quaternion.identity);
+			newGuardian = (Transform)Instantiate(guardian, vctPos, Quaternion.identity);
 
-			temp.gameObject.layer = LayerMask.NameToLayer("Guardian");
+			newGuardian.gameObject.layer = LayerMask.NameToLayer("Guardian");
 			
 			if (IsGuardian) {
 				psGuardianBlock.transform.localPosition = vctPos;
 			}
 			
-			dummyDrainParticles = (ParticleSystem)Instantiate(psScanlines);
+			scanLineParticles = (ParticleSystem)Instantiate(psScanlines);
 			
-			dummyDrainParticles.transform.parent = (Transform)temp;
+			scanLineParticles.transform.parent = (Transform)newGuardian;
 			
-			dummyDrainParticles.transform.localScale = new Vector3((temp.position.y + Utilities.GetMeshHeight(temp)) * dummyDrainParticles.transform.localScale.x, 1, 1);
+			scanLineParticles.transform.localScale = new Vector3((newGuardian.position.y + Utilities.GetMeshHeight(newGuardian)) * scanLineParticles.transform.localScale.x, 1, 1);
 			
 			if (IsGuardian) {
-				dummyDrainParticles.transform.localPosition = new Vector3(0, (-1f * (float)GuardianStartingBlock.Height / 2) + 0.4f, 0);
+				scanLineParticles.transform.localPosition = new Vector3(0, (-1f * (float)GuardianStartingBlock.Height / 2) + 0.4f, 0);
 			} else {
-				dummyDrainParticles.transform.localPosition = new Vector3(0, (-1f * (float)sentryBlock.Height / 2) + 0.4f, 0);
+				scanLineParticles.transform.localPosition = new Vector3(0, (-1f * (float)sentryBlock.Height / 2) + 0.4f, 0);
 				
 				availableBlocks.Remove(sentryBlock);
 			}
 
-			lstScanLines.Add(dummyDrainParticles);
+			lstScanLines.Add(scanLineParticles);
 			
-			dummyGuardianParticles = (ParticleSystem)Instantiate(psDrainLines);
+			drainLineParticles = (ParticleSystem)Instantiate(psDrainLines);
 			
-			lstDrainLines.Add(dummyGuardianParticles);
+			lstDrainLines.Add(drainLineParticles);
 			
-			vctGPos = new Vector3(rb.position.x, temp.position.y, rb.position.z);
+			vctGPos = new Vector3(rb.position.x, newGuardian.position.y, rb.position.z);
 			
-			temp.transform.LookAt(vctGPos);
+			newGuardian.transform.LookAt(vctGPos);
 
-			float mn = 1;
+			float rotationDirection = 1;
 
-			if (temp.position.x < playerCamera.transform.position.x) {
-				temp.eulerAngles = new Vector3(temp.eulerAngles.x, playerCamera.transform.eulerAngles.y - 40, temp.eulerAngles.z);
+			if (newGuardian.position.x < playerCamera.transform.position.x) {
+				newGuardian.eulerAngles = new Vector3(newGuardian.eulerAngles.x, playerCamera.transform.eulerAngles.y - 40, newGuardian.eulerAngles.z);
 				
-				temp.Rotate(new Vector3(0f, -31, 0f), Space.Self);
+				newGuardian.Rotate(new Vector3(0f, -31, 0f), Space.Self);
 
-				mn = -1;
+				rotationDirection = -1;
 			} else {
-				temp.Rotate(new Vector3(0f, 31, 0f), Space.Self);
+				newGuardian.Rotate(new Vector3(0f, 31, 0f), Space.Self);
 			}
 			
 			if (IsGuardian) {
-				temp.name = "guardian_x" + vctPos.x.ToString() + "y" + vctPos.y.ToString() + "z" + vctPos.z.ToString();
+				newGuardian.name = "guardian_x" + vctPos.x.ToString() + "y" + vctPos.y.ToString() + "z" + vctPos.z.ToString();
 			} else {
-				temp.name = "sentry_x" + vctPos.x.ToString() + "y" + vctPos.y.ToString() + "z" + vctPos.z.ToString();
+				newGuardian.name = "sentry_x" + vctPos.x.ToString() + "y" + vctPos.y.ToString() + "z" + vctPos.z.ToString();
 			}
 			
 			colGuardians.Add(new Guardian { 
 				Primary = IsGuardian, 
 				RotationSpeed = GuardianRotationSpeed,
 				Position = vctPos, 
-				BlockTransform = temp,
-				RotationDirection = mn
+				BlockTransform = newGuardian,
+				RotationDirection = rotationDirection
 			});
 
 			if (IsGuardian)
-				Guardian_OriginalColours = GetColours(temp);
+				Guardian_OriginalColours = GetColours(newGuardian);
 			else if (Sentry_OriginalColours == null)
-				Sentry_OriginalColours = GetColoursSentry(temp);
+				Sentry_OriginalColours = GetColoursSentry(newGuardian);
 
 			if (!IsGuardian) {
 				colGuardians[colGuardians.Count - 1].Unhighlight(this);
@@ -1654,7 +1654,7 @@ public class Setup : MonoBehaviour {
 			return;
 		}
 				
-		float mn;	
+		float rotationDirection;	
 				
 		Vector3 vctMPos = new Vector3(tr.BlockTransform.position.x, tr.BlockTransform.position.y, tr.BlockTransform.position.z),
 				vctPlayerPos = new Vector3();
@@ -1667,12 +1667,12 @@ public class Setup : MonoBehaviour {
 		
 		t.transform.LookAt(vctPlayerPos);
 
-		mn = 1;
+		rotationDirection = 1;
 
 		if (t.position.x < playerCamera.transform.position.x) {
 			t.Rotate(new Vector3(0f, -31, 0f), Space.Self);
 
-			mn = -1;
+			rotationDirection = -1;
 		} else {
 			t.Rotate(new Vector3(0f, 31, 0f), Space.Self);
 		}
@@ -1680,7 +1680,7 @@ public class Setup : MonoBehaviour {
 		t.name = "meanie_x" + vctMPos.x.ToString() + "y" + vctMPos.y.ToString() + "z" + vctMPos.z.ToString();
 		
 		Meanie m = new Meanie() {
-			RotationDirection = mn,
+			RotationDirection = rotationDirection,
 			RotationSpeed = MeanieRotationSpeed,
 			Position = vctMPos, 
 			BlockTransform = t, 
