@@ -144,7 +144,7 @@ public class Block
 
         Vector3 startScale = BlockTransform.localScale;
 
-        float stretch = (float)Height;
+        float stretch = Height;
         if (_landFinished) { stretch = 0.01f; }
         if (IsLevelSelect) { stretch *= -1; }
 
@@ -167,7 +167,7 @@ public class Block
         }
         else
         {
-            endScale = new Vector3(BlockTransform.position.x, (0 + (float)Height / 2), BlockTransform.position.z);
+            endScale = new Vector3(BlockTransform.position.x, (0 + Height / 2), BlockTransform.position.z);
         }
 
         if (Finalize)

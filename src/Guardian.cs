@@ -171,7 +171,7 @@ public class Guardian : Opponent
     private bool SeesBlockUnder(Setup st, Vector3 point)
     {
         Block b = st.GetPlayerBlock(point);
-        return b != null && BlockTransform.position.y >= b.Position.y + (float)b.Height / 2 - 0.001f;
+        return b != null && BlockTransform.position.y >= b.Position.y + b.Height / 2 - 0.001f;
     }
 
     private void CreateMeanieNear(Setup st, Robot player)

@@ -440,7 +440,7 @@ public class Setup : MonoBehaviour {
 
 				colBlocks.Add(new Block
 							  { 
-				              	Position = new Vector3(b, 0 + (float)height / 2, h),
+				              	Position = new Vector3(b, 0 + height / 2, h),
 				              	Height = height
 							  });
 			}
@@ -517,7 +517,7 @@ public class Setup : MonoBehaviour {
 			colBlocks[opponentStartingBlockIndex - 1].Height = PlayerStartingBlock.Height;
 
 			colBlocks[opponentStartingBlockIndex - 1].Position = new Vector3(colBlocks[opponentStartingBlockIndex - 1].Position.x,
-																			 0 + (float)PlayerStartingBlock.Height / 2,
+																			 0 + PlayerStartingBlock.Height / 2,
 																			 colBlocks[opponentStartingBlockIndex - 1].Position.z);
 
 			colBlocks[opponentStartingBlockIndex - 1].BlockTransform.name = "x" + colBlocks[opponentStartingBlockIndex - 1].Position.x.ToString()
@@ -529,7 +529,7 @@ public class Setup : MonoBehaviour {
 			colBlocks[opponentStartingBlockIndex + 1].Height = PlayerStartingBlock.Height;
 
 			colBlocks[opponentStartingBlockIndex + 1].Position = new Vector3(colBlocks[opponentStartingBlockIndex + 1].Position.x,
-																			 0 + (float)PlayerStartingBlock.Height / 2,
+																			 0 + PlayerStartingBlock.Height / 2,
 																			 colBlocks[opponentStartingBlockIndex + 1].Position.z);
 
 			colBlocks[opponentStartingBlockIndex + 1].BlockTransform.name = "x" + colBlocks[opponentStartingBlockIndex + 1].Position.x.ToString()
@@ -546,7 +546,7 @@ public class Setup : MonoBehaviour {
 		}
 
 		// Create the player on its start block
-		Vector3 vctPos = new Vector3(PlayerStartingBlock.Position.x, PlayerStartingBlock.Position.y + (float)PlayerStartingBlock.Height / 2, PlayerStartingBlock.Position.z);
+		Vector3 vctPos = new Vector3(PlayerStartingBlock.Position.x, PlayerStartingBlock.Position.y + PlayerStartingBlock.Height / 2, PlayerStartingBlock.Position.z);
 		
 		Transform rb = (Transform)Instantiate(playerRobot, vctPos, Quaternion.identity);
 		
@@ -600,14 +600,14 @@ public class Setup : MonoBehaviour {
 			if (i == 0) {
 				IsGuardian = true;
 				
-				vctPos = new Vector3(GuardianStartingBlock.Position.x, GuardianStartingBlock.Position.y + (float)GuardianStartingBlock.Height / 2, GuardianStartingBlock.Position.z);
+				vctPos = new Vector3(GuardianStartingBlock.Position.x, GuardianStartingBlock.Position.y + GuardianStartingBlock.Height / 2, GuardianStartingBlock.Position.z);
 			} else {
 				IsGuardian = false;
 				
 				// Randomly select one of the available blocks for the start position
 				sentryBlock = availableBlocks[rnd.Next(0, availableBlocks.Count)];
 				
-				vctPos = new Vector3(sentryBlock.Position.x, sentryBlock.Position.y + (float)sentryBlock.Height / 2, sentryBlock.Position.z);
+				vctPos = new Vector3(sentryBlock.Position.x, sentryBlock.Position.y + sentryBlock.Height / 2, sentryBlock.Position.z);
 			}
 
 			// Create the guardian or sentry
@@ -621,14 +621,14 @@ public class Setup : MonoBehaviour {
 			
 			scanLineParticles = (ParticleSystem)Instantiate(psScanlines);
 			
-			scanLineParticles.transform.parent = (Transform)newGuardian;
+			scanLineParticles.transform.parent = newGuardian;
 			
 			scanLineParticles.transform.localScale = new Vector3((newGuardian.position.y + Utilities.GetMeshHeight(newGuardian)) * scanLineParticles.transform.localScale.x, 1, 1);
 			
 			if (IsGuardian) {
-				scanLineParticles.transform.localPosition = new Vector3(0, (-1f * (float)GuardianStartingBlock.Height / 2) + 0.4f, 0);
+				scanLineParticles.transform.localPosition = new Vector3(0, (-1f * GuardianStartingBlock.Height / 2) + 0.4f, 0);
 			} else {
-				scanLineParticles.transform.localPosition = new Vector3(0, (-1f * (float)sentryBlock.Height / 2) + 0.4f, 0);
+				scanLineParticles.transform.localPosition = new Vector3(0, (-1f * sentryBlock.Height / 2) + 0.4f, 0);
 				
 				availableBlocks.Remove(sentryBlock);
 			}
@@ -996,7 +996,7 @@ public class Setup : MonoBehaviour {
 
 			v = colRobots[i].BlockTransform.position;
 			
-			colRobots[i].DrainingLabel.text = Mathf.Round(((((float)colRobots[i].EnergyLevel - 1) + (float)colRobots[i].DrainLevel / 100) / Constants.cstRobotEnergyWorth * 100)).ToString() + "%";
+			colRobots[i].DrainingLabel.text = Mathf.Round((((colRobots[i].EnergyLevel - 1) + colRobots[i].DrainLevel / 100) / Constants.cstRobotEnergyWorth * 100)).ToString() + "%";
 			
 			if (Camera.main != null) {
 				colRobots[i].DrainingLabel.transform.position = Camera.main.WorldToScreenPoint(new Vector3(v.x, v.y + 0.8f, v.z));
@@ -1018,7 +1018,7 @@ public class Setup : MonoBehaviour {
 				
 			v = colRocks[i].BlockTransform.position;
 			
-			colRocks[i].DrainingLabel.text = Mathf.Round(((((float)colRocks[i].EnergyLevel - 1) + (float)colRocks[i].DrainLevel / 100) / Constants.cstRockEnergyWorth * 100)).ToString() + "%";
+			colRocks[i].DrainingLabel.text = Mathf.Round((((colRocks[i].EnergyLevel - 1) + colRocks[i].DrainLevel / 100) / Constants.cstRockEnergyWorth * 100)).ToString() + "%";
 			
 			if (Camera.main != null) {
 				colRocks[i].DrainingLabel.transform.position = Camera.main.WorldToScreenPoint(new Vector3(v.x, v.y + 0.5f, v.z));
@@ -1086,7 +1086,7 @@ public class Setup : MonoBehaviour {
 		
 		Block b2 = b1[rnd.Next(0, b1.Count)];
 		
-		Vector3 vctPos = new Vector3(b2.Position.x, b2.Position.y + (float)b2.Height / 2, b2.Position.z);
+		Vector3 vctPos = new Vector3(b2.Position.x, b2.Position.y + b2.Height / 2, b2.Position.z);
 		
 		rb.BlockTransform.position = vctPos;
 
@@ -1595,7 +1595,7 @@ public class Setup : MonoBehaviour {
 		
 		for (i = 0; i < b.Count; i++) {
 			
-			vctTreePos = new Vector3(b[i].Position.x, b[i].Position.y + (float)b[i].Height / 2, b[i].Position.z);
+			vctTreePos = new Vector3(b[i].Position.x, b[i].Position.y + b[i].Height / 2, b[i].Position.z);
 			
 			tempObject = (Transform)Instantiate(tree, vctTreePos, Quaternion.identity);
 			
@@ -1795,7 +1795,7 @@ public class Setup : MonoBehaviour {
 			
 			b = b2[rnd.Next(0, b2.Count)];
 			
-			vctPos = new Vector3(b.Position.x, b.Position.y + (float)b.Height / 2, b.Position.z);
+			vctPos = new Vector3(b.Position.x, b.Position.y + b.Height / 2, b.Position.z);
 			
 			tempObject = ((Transform)Instantiate(tree, vctPos, Quaternion.identity));
 			
@@ -1826,7 +1826,7 @@ public class Setup : MonoBehaviour {
 			if (!RockOnBlock(fromTransform.position)) {
 				b = b2[rnd.Next(0, b2.Count)];
 				
-				vctPos = new Vector3(b.Position.x, b.Position.y + (float)b.Height / 2, b.Position.z);
+				vctPos = new Vector3(b.Position.x, b.Position.y + b.Height / 2, b.Position.z);
 			} else {
 				vctPos = fromTransform.position;
 			}
@@ -1848,7 +1848,7 @@ public class Setup : MonoBehaviour {
 			// Rock converts to a tree on a random empty block
 			b = b2[rnd.Next(0, b2.Count)];
 			
-			vctPos = new Vector3(b.Position.x, b.Position.y + (float)b.Height / 2, b.Position.z);
+			vctPos = new Vector3(b.Position.x, b.Position.y + b.Height / 2, b.Position.z);
 			
 			tempObject = ((Transform)Instantiate(tree, vctPos, Quaternion.identity));
 			
@@ -3414,7 +3414,7 @@ public class Setup : MonoBehaviour {
 			 				 (colRobots.Count - 1) * Constants.cstRobotEnergyWorth + 
 			                 (colGuardians.Count - 1) * Constants.cstGuardianEnergyWorth;
 
-		qty = Mathf.Round(((float)CurrentEnergyLevel / (float)StartingEnergyLevel) * 100);
+		qty = Mathf.Round((CurrentEnergyLevel / StartingEnergyLevel) * 100);
 
 		LastWorldEnergy = qty;
 		

@@ -203,7 +203,7 @@ public class Setup_Title : MonoBehaviour {
 		for (int i = 0; i < colBlocks.Count; i++)
 		{
 			Transform blockTemp = block;
-			blockTemp.transform.localScale = new Vector3(1, (float)colBlocks[i].Height, 1);
+			blockTemp.transform.localScale = new Vector3(1, colBlocks[i].Height, 1);
 			
 			objBlockTransform = (Transform)Instantiate(blockTemp, colBlocks[i].Position, Quaternion.identity);
 			objBlockTransform.name = "x" + colBlocks[i].Position.x + "y" + colBlocks[i].Position.y + "z" + colBlocks[i].Position.z;

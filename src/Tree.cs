@@ -80,7 +80,7 @@ public class Tree
 
         foreach (Material material in renderer.materials)
         {
-            Color colFinal = new Color(material.color.r, material.color.g, material.color.b, Finalize ? 1f : (float)_fadeAmount);
+            Color colFinal = new Color(material.color.r, material.color.g, material.color.b, Finalize ? 1f : _fadeAmount);
             material.color = Finalize ? colFinal : Color.Lerp(material.color, colFinal, timeSinceStarted);
         }
 
@@ -108,7 +108,7 @@ public class Tree
         var renderer = BlockTransform.GetComponent<Renderer>();
         for (int i = 0; i <= renderer.materials.GetUpperBound(0); i++)
         {
-            renderer.materials[i].color = (Color32)st.Tree_OriginalColours[i].itemColour;
+            renderer.materials[i].color = st.Tree_OriginalColours[i].itemColour;
         }
         Selected = false;
     }
