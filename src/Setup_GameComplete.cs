@@ -10,8 +10,8 @@ using UnityEngine.UI;
 public class Setup_GameComplete : MonoBehaviour
 {
     // audio
-    public UnityEngine.AudioClip acGameComplete;
-    public UnityEngine.AudioClip acMenuTap;
+    public AudioClip acGameComplete;
+    public AudioClip acMenuTap;
 
     public Material sky1;
     public Material sky2;
@@ -217,9 +217,8 @@ public class Setup_GameComplete : MonoBehaviour
             AddedCount++;
             colBlocks[t].GameObjectCreated = true;
 
-            UnityEngine.Object BlockToAdd = block;
             block.transform.localScale = new Vector3(1, colBlocks[t].Height, 1);
-            tr = (Transform)Instantiate(BlockToAdd, colBlocks[t].Position, Quaternion.identity);
+            tr = (Transform)Instantiate(block, colBlocks[t].Position, Quaternion.identity);
            
             tr.name = "x" + colBlocks[t].Position.x.ToString() + "y" + colBlocks[t].Position.y.ToString() + "z" + colBlocks[t].Position.z.ToString();
             colBlocks[t].BlockTransform = tr;
