@@ -8,7 +8,7 @@ using Xunit;
 
 namespace Sentry.Tests
 {
-    // The library parts, and the rules the jobs rest on
+    // The library parts, and the rules that the scenes rest on
     public class LibraryTests
     {
         [Fact]
