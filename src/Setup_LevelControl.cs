@@ -14,8 +14,8 @@ public class Setup_LevelControl : MonoBehaviour
     public GameObject imgUnlock;
     private bool AdsAvailable;
     bool ShowingUnlockButton;
-    public int SelectedBlock = new int();
-    public int BlockToUnlock = new int();
+    public int SelectedBlock;
+    public int BlockToUnlock;
     public Animator animMovieUnlock;
     public Text txtMovieUnlock;
     public bool ShowingVideoAd;
