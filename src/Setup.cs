@@ -1750,7 +1750,7 @@ public class Setup : MonoBehaviour {
 		object itemTo = null;
 		Transform tempObject = null;
 
-		UnityEngine.UI.Text go = null;
+		Text drainText = null;
 		
 		Vector3 vctPos = new Vector3();
 		
@@ -1763,18 +1763,18 @@ public class Setup : MonoBehaviour {
 							+ "y" + fromTransform.position.y.ToString()
 							+ "z" + fromTransform.position.z.ToString();
 			
-			go = (Text)Instantiate(uiDrainItemText);
+			drainText = (Text)Instantiate(uiDrainItemText);
 
-			go.name = "drain_rock_x" + fromTransform.position.x.ToString()
+			drainText.name = "drain_rock_x" + fromTransform.position.x.ToString()
 							+ "y" + fromTransform.position.y.ToString()
 							+ "z" + fromTransform.position.z.ToString();
 
-			go.transform.parent = canvas.transform;
+			drainText.transform.parent = canvas.transform;
 			
-			go.enabled = false;
+			drainText.enabled = false;
 			
 			itemTo = new Rock(Constants.cstRockEnergyWorth) { 
-												 DrainingLabel = go,
+												 DrainingLabel = drainText,
 			                                     Position = fromTransform.position,
 			                                     BlockTransform = tempObject 
 			                                    };
