@@ -179,21 +179,14 @@ public class UIButtons : MonoBehaviour
             {
                 if (RockIsEmpty(st, rk.Position, false))
                 {
-                    if (st.colGuardians.Count == 0)
+                    vPos = new Vector3(rk.Position.x, rk.Position.y + st.RockHeight, rk.Position.z);
+                    //check the drain items and make sure rock isnt one of them
+                    for (int i = 0; i < st.colGuardians.Count; i++)
                     {
-                        vPos = new Vector3(rk.Position.x, rk.Position.y + st.RockHeight, rk.Position.z);
-                    }
-                    else
-                    {
-                        //check the drain items and make sure rock isnt one of them
-                        vPos = new Vector3(rk.Position.x, rk.Position.y + st.RockHeight, rk.Position.z);
-                        for (int i = 0; i < st.colGuardians.Count; i++)
+                        if ((object)rk == st.colGuardians[i].GetDrainItem())
                         {
-                            if ((object)rk == st.colGuardians[i].GetDrainItem())
-                            {
-                                vPos = new Vector3();
-                                break;
-                            }
+                            vPos = new Vector3();
+                            break;
                         }
                     }
                 }
